@@ -148,8 +148,8 @@ namespace Lorvomex.MF.Reports.Services
                                        s.kod as 'SiteCode',
                                        docs.QTY as 'QtyCollected',
                                        mz.idtw as 'ItemId',
-                                       t.kod as 'ItemName',
-                                       t.nazwa as 'ItemCode',
+                                       t.kod as 'ItemCode',
+                                       t.nazwa as 'ItemName',
                                        mz.jm as 'ItemUom',
                                        mz.cena as 'ItemPrice',
                                        mz.lp as 'DocumentPosLp'

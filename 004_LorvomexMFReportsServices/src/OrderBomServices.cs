@@ -1,9 +1,7 @@
 using AutoMapper;
 using Lorvomex.MF.Reports.Common;
 using Lorvomex.MF.Reports.Data;
-using Lorvomex.MF.Reports.Data.DMLModel;
 using Lorvomex.MF.Reports.Entities;
-using Lorvomex.MF.Reports.Interface.IRepositories;
 using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Models;
 using Lorvomex.MF.Reports.Models.Order;
@@ -11,7 +9,6 @@ using Lorvomex.MF.Reports.Services.AutoMapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lorvomex.MF.Reports.Interface.Gateway;
 using System.Data.SqlClient;
 
 namespace Lorvomex.MF.Reports.Services

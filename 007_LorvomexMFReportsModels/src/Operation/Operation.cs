@@ -1,0 +1,10 @@
+namespace Lorvomex.MF.Reports.Models.Operation
+{
+    /// <summary>
+    /// An operation template (MF.ProductionOperation).
+    /// </summary>
+    public class Operation
+    {
+        public int Id { get; set; }
+    }
+}

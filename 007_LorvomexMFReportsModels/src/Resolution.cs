@@ -1,0 +1,11 @@
+namespace Lorvomex.MF.Reports.Models
+{
+    /// <summary>
+    /// Screen shape of the panel (setting Resolution): 16:9 (1360x768) or 4:3 (1024x768).
+    /// </summary>
+    public enum Resolution
+    {
+        R1360x768,
+        R1024x768
+    }
+}

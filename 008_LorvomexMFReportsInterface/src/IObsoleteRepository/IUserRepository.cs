@@ -1,0 +1,12 @@
+namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
+{
+    using Lorvomex.MF.Reports.Models.User;
+
+    /// <summary>
+    /// The workers and the one logged in.
+    /// </summary>
+    public interface IUserRepository
+    {
+        User SelectedUser { get; set; }
+    }
+}

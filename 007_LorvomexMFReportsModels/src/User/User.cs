@@ -7,6 +7,7 @@ namespace Lorvomex.MF.Reports.Models.User
     {
         public int ID { get; set; }
         public string Code { get; set; }
+        public string Name { get; set; }
         public int? ERPUserID { get; set; }
     }
 }

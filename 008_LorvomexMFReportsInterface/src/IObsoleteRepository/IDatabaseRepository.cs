@@ -1,5 +1,6 @@
 namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
 {
+    using System.Collections.Generic;
     using Lorvomex.MF.Reports.Models;
 
     /// <summary>
@@ -7,6 +8,7 @@ namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
     /// </summary>
     public interface IDatabaseRepository
     {
+        List<Database> Databases { get; }
         Database SelectedDatabase { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
 {
+    using System.Collections.Generic;
     using Lorvomex.MF.Reports.Models.User;
 
     /// <summary>
@@ -8,5 +9,6 @@ namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
     public interface IUserRepository
     {
         User SelectedUser { get; set; }
+        List<User> GetUsers();
     }
 }

@@ -1,0 +1,73 @@
+using System.Windows;
+using AutoMapper;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using Lorvomex.MF.Reports.Common.Language.MainManager;
+using Lorvomex.MF.Reports.Core.Services;
+using Lorvomex.MF.Reports.Interface.IData;
+using Lorvomex.MF.Reports.Interface.IDialogBox;
+using Lorvomex.MF.Reports.Interface.ILocator;
+using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
+using Lorvomex.MF.Reports.Interface.IServices;
+using Lorvomex.MF.Reports.Interface.IViewModel;
+using Lorvomex.MF.Reports.Repository;
+using Lorvomex.MF.Reports.Repository.ObsoleteRepository;
+using Lorvomex.MF.Reports.Services;
+using Lorvomex.MF.Reports.Services.AutoMapper;
+using Lorvomex.MF.Reports.Views.ViewModels.Home;
+using Lorvomex.MF.Reports.Views.ViewModels.Login;
+using Lorvomex.MF.Reports.Views.ViewModels.Shell;
+using Lorvomex.MF.Reports.Views.Views;
+using Microsoft.Extensions.DependencyInjection;
+using Sage.PL.Reports.DialogBox.Services;
+using Sage.PL.Reports.Keyboard.Interfaces;
+using Sage.PL.Reports.Keyboard.Services;
+
+namespace Lorvomex.MF.Reports.Views
+{
+    /// <summary>
+    /// Starts the panel: creates every service, repository and view model once (they keep the
+    /// worker's choices), then shows the shell on the login screen.
+    /// </summary>
+    public partial class App : Application
+    {
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            Ioc.Default.ConfigureServices(CreateServices());
+
+            MainWindow = new ShellView();
+            Ioc.Default.GetRequiredService<INavigationService>().SetViewCommand.Execute("LoginView");
+            MainWindow.Show();
+        }
+
+        private static ServiceProvider CreateServices()
+        {
+            return new ServiceCollection()
+                // Screen infrastructure
+                .AddSingleton<ILanguageManager, LanguageManager>()
+                .AddSingleton<IDialogService, DialogService>()
+                .AddSingleton<IKeyboardServices, KeyboardServices>()
+                .AddSingleton<INumericKeyboardServices, NumericKeyboardServices>()
+                .AddSingleton<IViewsLocator, ViewsLocator>()
+                .AddSingleton<INavigationService, NavigationService>()
+                // Data
+                .AddSingleton(new MapperConfiguration(c => c.AddProfile<MappingProfile>()).CreateMapper())
+                .AddSingleton<IUnitOfWork, UnitOfWork>()
+                .AddSingleton<IDatabaseRepository, DatabaseRepository>()
+                .AddSingleton<IUserRepository, UserRepository>()
+                .AddSingleton<IMachineCenterRepository, MachineCenterRepository>()
+                // Services
+                .AddSingleton<ILoginService, LoginService>()
+                .AddSingleton<ISettingsService, SettingsService>()
+                .AddSingleton<IInventoryService, InventoryService>()
+                .AddSingleton<IOrderBomServices, OrderBomServices>()
+                .AddSingleton<IUserPermissionService, UserPermissionService>()
+                .AddSingleton<IWorkerNotesService, WorkerNotesService>()
+                // View models
+                .AddSingleton<IShellViewModel, ShellViewModel>()
+                .AddSingleton<LoginViewModel>()
+                .AddSingleton<MainViewModel>()
+                .BuildServiceProvider();
+        }
+    }
+}

@@ -60,3 +60,18 @@ namespace DevExpress.Xpo
         public IDbConnection Connection { get; set; }
     }
 }
+
+// Namespaces the code imports but calls nothing from: only the namespace stands in.
+namespace DevExpress.Utils.Extensions
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace DevExpress.XtraRichEdit.Fields.Expression
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

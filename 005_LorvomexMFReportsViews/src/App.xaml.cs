@@ -15,7 +15,10 @@ using Lorvomex.MF.Reports.Services;
 using Lorvomex.MF.Reports.Services.AutoMapper;
 using Lorvomex.MF.Reports.Views.ViewModels.Home;
 using Lorvomex.MF.Reports.Views.ViewModels.Login;
+using Lorvomex.MF.Reports.Views.ViewModels.Operation;
+using Lorvomex.MF.Reports.Views.ViewModels.Selection;
 using Lorvomex.MF.Reports.Views.ViewModels.Shell;
+using Lorvomex.MF.Reports.Views.ViewModels.WorkCard;
 using Lorvomex.MF.Reports.Views.Views;
 using Microsoft.Extensions.DependencyInjection;
 using Sage.PL.Reports.DialogBox.Services;
@@ -56,6 +59,7 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<IDatabaseRepository, DatabaseRepository>()
                 .AddSingleton<IUserRepository, UserRepository>()
                 .AddSingleton<IMachineCenterRepository, MachineCenterRepository>()
+                .AddSingleton<IOrderRepository, OrderRepository>()
                 // Services
                 .AddSingleton<ILoginService, LoginService>()
                 .AddSingleton<ISettingsService, SettingsService>()
@@ -63,10 +67,25 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<IOrderBomServices, OrderBomServices>()
                 .AddSingleton<IUserPermissionService, UserPermissionService>()
                 .AddSingleton<IWorkerNotesService, WorkerNotesService>()
+                .AddSingleton<IOrderService, OrderService>()
+                .AddSingleton<IJobService, JobService>()
+                .AddSingleton<IReportServices, ReportServices>()
+                .AddSingleton<IBomService, BomService>()
+                .AddSingleton<ICleanerService, CleanerService>()
+                .AddSingleton<IBarCodesService, BarCodesService>()
                 // View models
                 .AddSingleton<IShellViewModel, ShellViewModel>()
                 .AddSingleton<LoginViewModel>()
                 .AddSingleton<MainViewModel>()
+                .AddSingleton<ISelectionViewModel, SelectionViewModel>()
+                .AddSingleton<GetOrderViewModel>()
+                .AddSingleton<WorkCardViewModel>()
+                .AddSingleton<WorkCardSelectionViewModel>()
+                .AddSingleton<StartedOperationViewModel>()
+                .AddSingleton<SummaryViewModel>()
+                .AddSingleton<OperationHistoryViewModel>()
+                .AddSingleton<GridUserOperationsViewModel>()
+                .AddSingleton<CardsUserOperationsViewModel>()
                 .BuildServiceProvider();
         }
     }

@@ -2,6 +2,16 @@ namespace Lorvomex.MF.Reports.Common
 {
     // The method tags the services hand to their MethodExecutor.
 
+    public enum BomServiceMethod
+    {
+        AreIssueDocumentsExists
+    }
+
+    public enum CleanerServiceMethod
+    {
+        CleanSelectedOperation
+    }
+
     public enum DocumentServiceMethod
     {
         AddDocumentToDatabase,
@@ -38,6 +48,23 @@ namespace Lorvomex.MF.Reports.Common
         ValidInventoryStates
     }
 
+    public enum JobServiceMethod
+    {
+        AddNote,
+        CheckIsCompleted,
+        CheckOrderHistory,
+        FiltrOperations,
+        GetFinishedJob,
+        GetJobStatesOnMachinesInOperation,
+        GetMachineById,
+        GetStartedJobWithWithFinshedJobAndPlanedJobById,
+        GetStateOperationInfo,
+        GetUserOperationByPlannedJobId,
+        GetUserOperationListView,
+        HasOperationPrecedesor,
+        IsOperationFinished
+    }
+
     public enum OrderBomServicesMethod
     {
         FindBomByCodeOrName,
@@ -48,6 +75,28 @@ namespace Lorvomex.MF.Reports.Common
         GetItemQtyFromRecipeBom,
         GetNumberSerial,
         GetOrderOneNumberSerial
+    }
+
+    public enum OrderServiceMethod
+    {
+        ChangeDueDate,
+        ChangeOrderStatus,
+        CheckFinishedStartedJobExist,
+        CheckIncomDocExists,
+        CheckOrderStatus,
+        GetOrderByNumber,
+        GetOrderStatus,
+        GetOrderTrashes,
+        GetOrdersToSelect,
+        GetOrderWithAllDependencies,
+        SetQtyProduced
+    }
+
+    public enum ReportServicesMethod
+    {
+        GetMakedQuantity,
+        StopOperation,
+        TryStartOperation
     }
 
     public enum SettingsServiceMethod

@@ -6,6 +6,7 @@ namespace Lorvomex.MF.Reports.Models
     public enum OrderStatus
     {
         Started = 0,
-        InProduction = 10
+        InProduction = 10,
+        Finished = 20
     }
 }

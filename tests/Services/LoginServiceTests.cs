@@ -11,7 +11,7 @@ namespace Lorvomex.MF.Reports.Tests.Services
         [Fact]
         public void Login_IsRefused_WhileTheLicenceIsRefused()
         {
-            var users = new UserRepository();
+            var users = new UserRepository(null, new LanguageManager());
             var language = new LanguageManager();
             var service = new LoginService(users, language);
 

@@ -12,6 +12,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string Cancel => "Anuluj";
         public string ChooseYourDocuments => "Wybierz dokumenty";
         public string Code => "Kod";
+        public string Completed => "Zakończona";
         public string Continue => "Kontynuuj";
         public string DatabaseNotSelected => "Nie wybrano bazy danych.";
         public string DefaultLabelTemplateNotFoundInProductionManagement => "Nie znaleziono domyślnego szablonu etykiety w Zarządzaniu produkcją.";
@@ -44,6 +45,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string OperationStartedByOtherUserStatus => "Status: Rozpoczęta przez innego użytkownika";
         public string Order => "Zlecenie";
         public string OrderInAutomaticMode => "Zlecenie jest w trybie automatycznego pobierania materiałów.";
+        public string OrderNotFound => "Nie znaleziono zlecenia o podanym numerze.";
         public string OrderStateIncorrect => "Nieprawidłowy stan zlecenia.";
         public string Planned => "Zaplanowana";
         public string PlannedQuantityToProduce => "Ilość planowana do produkcji";
@@ -71,9 +73,12 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string TheDocumentIsBeingIssued => "Trwa wystawianie dokumentu...";
         public string TheDocumentToBeCorrectedHasNotBeenSelected => "Nie wybrano dokumentu do korekty.";
         public string TheMaximumNumberOfSetsToBeIssued => "Maksymalna liczba kompletów do wydania";
+        public string TheOperationHasAlreadyBeenReported => "Operacja została już zgłoszona.";
         public string TheOrderHasBeenCompleted => "Zlecenie zostało zakończone.";
         public string TheOrderHasNoDefinedWaste => "Zlecenie nie ma zdefiniowanych odpadów.";
+        public string TheOrderHasNoIncomeDocument => "Zlecenie nie ma dokumentu przyjęcia wyrobu gotowego.";
         public string ThereAreNoStocksToDeliverTheIndicatedNumberOfSets => "Brak zapasów na wydanie wskazanej liczby kompletów.";
+        public string ThereAreStartedOperationsOnTheOrder => "Na zleceniu są rozpoczęte operacje, które nie zostały zgłoszone.";
         public string ThereIsNoViewWithThatName => "Nie ma widoku o takiej nazwie.";
         public string ThereWasAProblemGettingTheDetailsOfTheSelectedWaste => "Wystąpił problem z pobraniem szczegółów wybranego odpadu.";
         public string ThereWasAProblemInPickingUpTheWaste => "Wystąpił problem z pobraniem odpadów.";

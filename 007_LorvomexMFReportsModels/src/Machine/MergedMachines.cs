@@ -8,7 +8,7 @@ namespace Lorvomex.MF.Reports.Models.Machine
     /// A machine with the machine center it belongs to (none for a machine outside every center),
     /// the state of the selected operation on it and the tile colour of its center.
     /// </summary>
-    public class MergedMachines : ObservableObject
+    public class MergedMachines : ObservableObject, INullViewItem
     {
         private OperationState? _operationState;
         private Brush _brush;

@@ -6,5 +6,7 @@ namespace Lorvomex.MF.Reports.Models.Operation
     public class Operation
     {
         public int Id { get; set; }
+        public string OperationName { get; set; }
+        public string OperationCode { get; set; }
     }
 }

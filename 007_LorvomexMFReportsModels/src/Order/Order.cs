@@ -1,5 +1,11 @@
 namespace Lorvomex.MF.Reports.Models.Order
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using Lorvomex.MF.Reports.Models.AdditionalField;
+    using Lorvomex.MF.Reports.Models.Operation;
+
     /// <summary>
     /// A production order with what the screens and documents read of it.
     /// </summary>
@@ -11,9 +17,30 @@ namespace Lorvomex.MF.Reports.Models.Order
         public int? ReceiptID { get; set; }
         public int? ParentOrderLineID { get; set; }
         public int DestSiteID { get; set; }
+        public decimal? QTYPlanned { get; set; }
+        public string ItemUoM { get; set; }
+        public string Comments { get; set; }
+        public DateTime? DueDate { get; set; }
+        public bool Traceability { get; set; }
+        public bool? EnableSerialNumbers { get; set; }
+        public bool? EnableLotNumbers { get; set; }
+        public bool ReservationOfOrderDeliveryNumber { get; set; }
         public Product ProductView { get; set; }
         public OrderType OrderType { get; set; }
+        public Receipt Receipt { get; set; }
         public Plan Plan { get; set; }
         public PlanDetail PlanDetail { get; set; }
+        public List<OrderOperation> OrderOperations { get; set; } = new List<OrderOperation>();
+        public List<OrderAdditionalFields> AdditionalFields { get; set; } = new List<OrderAdditionalFields>();
+
+        /// <summary>
+        /// Received quantity of the product (confirmed receipt documents); set by SetQtyProduced.
+        /// </summary>
+        public decimal? QtyProduced { get; set; }
+
+        /// <summary>
+        /// Finished jobs of the order, filled when the history screen opens.
+        /// </summary>
+        public ObservableCollection<FinishedJob> OperationHistory { get; set; }
     }
 }

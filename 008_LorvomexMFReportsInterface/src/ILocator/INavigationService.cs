@@ -1,6 +1,8 @@
 using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Lorvomex.MF.Reports.Common.Navigation;
+using Lorvomex.MF.Reports.Models;
 
 namespace Lorvomex.MF.Reports.Interface.ILocator
 {
@@ -24,5 +26,12 @@ namespace Lorvomex.MF.Reports.Interface.ILocator
         ICommand ReturnCommand { get; set; }
 
         ICommand HomeCommand { get; }
+
+        /// <summary>
+        /// Shows the selection screen with the param's items and waits for the worker's choice:
+        /// the chosen object, or null when the worker leaves the screen. The caller goes on from
+        /// there; the navigation buttons and the logout stay as the flags say while it is shown.
+        /// </summary>
+        Task<T> ShowSelectionView<T>(SelectionParam selectionParam, bool navigationButtonsEnabled, bool logoutEnabled);
     }
 }

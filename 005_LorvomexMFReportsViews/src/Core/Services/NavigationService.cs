@@ -1,48 +1,102 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using Lorvomex.MF.Reports.Common.Navigation;
 using Lorvomex.MF.Reports.Interface.ILocator;
+using Lorvomex.MF.Reports.Interface.IViewModel;
+using Lorvomex.MF.Reports.Models;
 
 namespace Lorvomex.MF.Reports.Core.Services
 {
     /// <summary>
-    /// Switches the screen the shell shows. Each switch remembers the screen left, and the way back
-    /// returns to it until the new screen sets its own ReturnCommand.
+    /// Switches the screen the shell shows and keeps the way back: each switch puts the screen left
+    /// on the history, the way back takes the last one off it, and switching to a screen already on
+    /// it goes back to it. A new screen starts with the plain way back until it sets its own.
     /// </summary>
     public class NavigationService : ObservableObject, INavigationService
     {
         private readonly IViewsLocator _views;
         private readonly ICommand _backCommand;
+        private readonly List<NavigationDataTemplate> _history = new List<NavigationDataTemplate>();
         private NavigationDataTemplate _selectedView;
-        private NavigationDataTemplate _previousView;
         private string _title;
         private ICommand _returnCommand;
 
         public NavigationService(IViewsLocator views)
         {
             _views = views;
-            _backCommand = new RelayCommand(() => SetView(_previousView));
+            _backCommand = new RelayCommand(GoBack);
             _returnCommand = _backCommand;
-            SetViewCommand = new RelayCommand<object>(SetView);
-            HomeCommand = new RelayCommand(() => SetView(_views.Main));
+            SetViewCommand = new RelayCommand<object>(view =>
+                SelectedView = view as NavigationDataTemplate ?? (view is string key ? Application.Current.Resources[key] as NavigationDataTemplate : null) ?? SelectedView);
+            HomeCommand = new RelayCommand(() =>
+            {
+                _history.Clear();
+                Show(_views.Main);
+            });
         }
 
-        public NavigationDataTemplate SelectedView { get => _selectedView; set => SetProperty(ref _selectedView, value); }
+        public NavigationDataTemplate SelectedView
+        {
+            get => _selectedView;
+            set
+            {
+                if (value == null || value == _selectedView) return;
+                var index = _history.IndexOf(value);
+                if (index >= 0)
+                    _history.RemoveRange(index, _history.Count - index);
+                else if (_selectedView != null)
+                    _history.Add(_selectedView);
+                Show(value);
+            }
+        }
+
         public string Title { get => _title; set => SetProperty(ref _title, value); }
         public bool FromWorkCard { get; set; }
         public ICommand SetViewCommand { get; }
         public ICommand ReturnCommand { get => _returnCommand; set => SetProperty(ref _returnCommand, value); }
         public ICommand HomeCommand { get; }
 
-        private void SetView(object view)
+        public async Task<T> ShowSelectionView<T>(SelectionParam selectionParam, bool navigationButtonsEnabled, bool logoutEnabled)
         {
-            var target = view as NavigationDataTemplate ?? (view is string key ? Application.Current.Resources[key] as NavigationDataTemplate : null);
-            if (target == null) return;
-            _previousView = SelectedView;
+            var selection = Ioc.Default.GetRequiredService<ISelectionViewModel>();
+            await Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                selection.ItemsSource = selectionParam.ItemSource;
+                selection.FirstColumn = selectionParam.FirstColumn;
+                selection.FirstColumnControlTemplate = selectionParam.FirstColumnItemTemplate;
+                selection.ButtonTemplate = selectionParam.SelectionButtonTemplate;
+                selection.ReturnFunc = selectionParam.ReturnFunc;
+                selection.Columns = 4;
+                selection.Result = null;
+                selection.IsActive = true;
+                SelectedView = _views.SelectionView;
+                var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
+                shell.NaviagtionButtonsEnabled = navigationButtonsEnabled;
+                shell.IsLogoutEnabled = logoutEnabled;
+            });
+
+            while (selection.IsActive)
+                await Task.Delay(100);
+            return selection.Result is T result ? result : default;
+        }
+
+        private void GoBack()
+        {
+            if (_history.Count == 0) return;
+            var previous = _history[_history.Count - 1];
+            _history.RemoveAt(_history.Count - 1);
+            Show(previous);
+        }
+
+        private void Show(NavigationDataTemplate view)
+        {
             ReturnCommand = _backCommand;
-            SelectedView = target;
+            SetProperty(ref _selectedView, view, nameof(SelectedView));
         }
     }
 }

@@ -13,8 +13,6 @@ using CommunityToolkit.Mvvm.Input;
 using DevExpress.XtraRichEdit.Fields.Expression;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Common.Navigation;
-using Lorvomex.MF.Reports.Common.UI.UIComponents;
-using Lorvomex.MF.Reports.Common.UI.UIComponents.MultiSelectionCombobox;
 using Lorvomex.MF.Reports.Entities;
 using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
@@ -30,7 +28,6 @@ using Lorvomex.MF.Reports.Models.Utils;
 using Sage.PL.Reports.Keyboard.Interfaces;
 using Lorvomex.MF.Reports.Views.Views.Operation;
 using Application = System.Windows.Application;
-using Lorvomex.MF.Reports.Models.MachineOccupation;
 
 namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 {
@@ -214,7 +211,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 {
                     if (!UserRepository.IsPermitted((WorkerPermissions permission) => permission.OperationReporting))
                     {
-                        _dialogService.ShowMessage(LanguageManager.CommonManager.NoAuthorizationToTeportAnOperation ?? "");
+                        _dialogService.ShowMessage(LanguageManager.CommonManager.NoAuthorizationToReportAnOperation ?? "");
                         return;
                     }
                     var jobFromDB =
@@ -227,7 +224,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     {
                         _dialogService.ShowDialog(new DialogParams
                         {
-                            DialogButtons = DialogButtons.Ok,
+                            DialogButtons = DialogButtons.ButtonBarButtonOk,
                             Text = $"{LanguageManager.CommonManager.WarningTheOperationStatusHasBeenChangedToCanceled} \n {LanguageManager.CommonManager.TheViewWillBeRefreshed}",
                             YesButtonText = "Ok"
                         });

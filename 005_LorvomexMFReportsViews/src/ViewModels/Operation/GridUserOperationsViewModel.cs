@@ -204,7 +204,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 // The row is marked complete locally right after CheckIsCompleted, without
                 // reloading, and its button is rebuilt so it hides.
                 currentlyOperationChosen.OperationCompleted = true;
-                currentlyOperationChosen.JobStatus = JobStatus.Complete;
+                currentlyOperationChosen.JobStatus = JobStatus.Completed;
                 SetButtonDescription(currentlyOperationChosen);
             }
         }
@@ -221,7 +221,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     // Sprawdzenie uprawnień.
                     if (!UserRepository.IsPermitted(permission => permission.OperationReporting))
                     {
-                        _dialogService.ShowMessage(LanguageManager.CommonManager.NoAuthorizationToTeportAnOperation ?? "");
+                        _dialogService.ShowMessage(LanguageManager.CommonManager.NoAuthorizationToReportAnOperation ?? "");
                         return;
                     }
 
@@ -233,7 +233,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     {
                         _dialogService.ShowDialog(new DialogParams()
                         {
-                            DialogButtons = DialogButtons.Ok,
+                            DialogButtons = DialogButtons.ButtonBarButtonOk,
                             Text = LanguageManager.CommonManager.WarningTheOperationStatusHasBeenChangedToCanceled + " \n " + LanguageManager.CommonManager.TheViewWillBeRefreshed,
                             YesButtonText = "Ok"
                         });
@@ -256,7 +256,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     _orderRepository.SelectedOrder = _orderService.GetOrderWithAllDependencies(jobFromDB?.OrderOperation?.OrderId ?? -1);
 
                     // Operacja nie rozpoczęta.
-                    if (jobFromDB.JobStatus == JobStatus.NotStarted)
+                    if (jobFromDB.JobStatus == JobStatus.Planned)
                     {
                         // Załadowanie zaznaczonej maszyny wywolanej na fiszce planist.
                         if (jobFromDB.MachineID is not null)
@@ -428,7 +428,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             // the button.
             switch (plannedJob.JobStatus)
             {
-                case JobStatus.NotStarted:
+                case JobStatus.Planned:
                     buttonDescription.Command = GoToOperationCommand;
                     buttonDescription.Caption = LanguageManager.CommonManager.Start;
                     break;
@@ -438,12 +438,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     buttonDescription.Caption = LanguageManager.CommonManager.Continue;
                     break;
 
-                case JobStatus.Working:
+                case JobStatus.Stopped:
                     buttonDescription.Command = FinishCommand;
                     buttonDescription.Caption = LanguageManager.CommonManager.Finish;
                     break;
 
-                case JobStatus.Complete:
+                case JobStatus.Completed:
                     buttonDescription.Visibility = Visibility.Hidden;
                     break;
             }

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
+using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Views.Views.Operation;
 using System.Windows.Input;
 
@@ -9,7 +10,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 {
     /// <summary>
     /// Screen for operation history; its load and unload handlers do nothing, so it only exposes
-    /// the language manager to the view.
+    /// the language manager and the order whose history the view lists.
     /// </summary>
     public class OperationHistoryViewModel : ObservableObject
     {
@@ -18,9 +19,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         // Indeks widoku.
         public OperationHistoryView View;
 
-        public OperationHistoryViewModel(ILanguageManager languageManager)
+        public OperationHistoryViewModel(ILanguageManager languageManager, IOrderRepository orderRepository)
         {
             LanguageManager = languageManager;
+            OrderRepository = orderRepository;
 
             LoadedCommand = new RelayCommand(Loaded);
             UnloadedCommand = new RelayCommand(Unloaded);
@@ -33,6 +35,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 
         // Język.
         public ILanguageManager LanguageManager { get; }
+
+        // Zlecenie, którego historię pokazuje widok.
+        public IOrderRepository OrderRepository { get; }
 
         // Załadowanie.
         private void Loaded()

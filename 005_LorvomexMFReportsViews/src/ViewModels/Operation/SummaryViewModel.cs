@@ -13,6 +13,7 @@ using Lorvomex.MF.Reports.Models;
 using Lorvomex.MF.Reports.Models.DialogBox;
 using Lorvomex.MF.Reports.Models.Utils;
 using Lorvomex.MF.Reports.Views.Views.Operation;
+using Lorvomex.MF.Reports.Views.Views.WorkCard;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -70,13 +71,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 var job = _jobService.GetFinishedJob();
                 _dialogService.ShowDialogForProperty(new DialogParams()
                 {
-                    DialogButtons = DialogButtons.Ok_Cancel,
+                    DialogButtons = DialogButtons.ButtonBarButtonOkCancel,
                     LabelText = $"{LanguageManager.CommonManager.EnterTheTextOfTheNote}:",
                     YesButtonText = LanguageManager.CommonManager.Accept ?? "",
                     NoButtonText = LanguageManager.CommonManager.Cancel ?? "",
                     Text = job?.CommentsV2,
                     TextLength = 200,
-                    Resolution = Resolution.X768,
+                    Resolution = Resolution.R1360x768,
                     LabelVisibility = Visibility.Visible
                 }, NoteDialogClosedCommand, _keyboardServices.OpenKeyboardCommand, _keyboardServices.SetFocusedControlCommand);
             });

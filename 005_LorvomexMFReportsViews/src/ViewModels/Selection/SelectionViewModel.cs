@@ -9,12 +9,9 @@ using CommunityToolkit.Mvvm.Input;
 using DevExpress.Utils.Extensions;
 using Lorvomex.MF.Reports.Common.PaginationBase;
 using Lorvomex.MF.Reports.Common.PaginationBase.Commands;
-using Lorvomex.MF.Reports.Common.UI.UIComponents;
-using Lorvomex.MF.Reports.Common.UI.UIComponents.MultiSelectionCombobox;
 using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Interface.IViewModel;
-using Lorvomex.MF.Reports.Views.Views.BaseUserControls;
 using Lorvomex.MF.Reports.Views.Views.Selection;
 using Sage.PL.Reports.Keyboard.Interfaces;
 using Lorvomex.MF.Reports.Entities;
@@ -84,7 +81,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
             // copy.
             if (_settingsService.GetSettingRequireNotes())
             {
-                if (ItemsSource is IEnumerable<ProductionNotes> Comments)
+                if (ItemsSource?.OfType<SelectionItem>().Any(x => x.ObjectData is ProductionNotes) == true)
                 {
                     // This assumes the selected user has a started job with a finished job
                     // attached. If either is null, this line throws.

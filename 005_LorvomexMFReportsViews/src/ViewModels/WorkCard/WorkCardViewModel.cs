@@ -238,7 +238,7 @@ public class WorkCardViewModel : ObservableObject
         {
             _dialogService.ShowDialog(new DialogParams
             {
-                DialogButtons = DialogButtons.Ok,
+                DialogButtons = DialogButtons.ButtonBarButtonOk,
                 YesButtonText = "Ok",
                 Text = LanguageManager.CommonManager.OrderStateIncorrect ?? ""
             });
@@ -406,7 +406,7 @@ public class WorkCardViewModel : ObservableObject
                     // start is refused.
                     _dialogService.ShowDialog(new DialogParams
                     {
-                        DialogButtons = DialogButtons.Ok,
+                        DialogButtons = DialogButtons.ButtonBarButtonOk,
                         YesButtonText = "Ok",
                         Text = LanguageManager.CommonManager.ToPerformTheSelectedOperationYouMustFirstPerformIt + ":\n" + OrderRepository.SelectedOrder.OrderOperations.FirstOrDefault(c => c.ID == precedesorOperationId)?.Operation.OperationName
                     });
@@ -531,7 +531,7 @@ public class WorkCardViewModel : ObservableObject
         {
             TextAlignment = TextAlignment.Left,
             Text = _commentsMessage,
-            DialogButtons = DialogButtons.Ok
+            DialogButtons = DialogButtons.ButtonBarButtonOk
         });
     }
 
@@ -550,7 +550,7 @@ public class WorkCardViewModel : ObservableObject
         {
             _dialogService.ShowMessage(new DialogParams
             {
-                DialogButtons = DialogButtons.Ok,
+                DialogButtons = DialogButtons.ButtonBarButtonOk,
                 FadeOptions = new FadeOptions() { FadeTime = 2.5 },
                 YesButtonText = "Ok",
                 Text = LanguageManager.CommonManager.NoOrderHistory

@@ -1,0 +1,7 @@
+namespace Lorvomex.MF.Reports.Interface.IServices
+{
+    public interface IBarCodesService
+    {
+        void SetFocus();
+    }
+}

@@ -1,8 +1,14 @@
-// Stand-in for DevExpress (WinForms layout, editors and XPO), which no registry here serves: plain
-// classes with the members the code calls, doing no drawing.
+// Stand-in for DevExpress (WinForms layout, editors and XPO; reports, printing and the WPF document
+// viewers), which no registry here serves: plain classes with the members the code calls, doing no
+// drawing; a report or a viewer prints nothing.
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace DevExpress.XtraLayout
 {
@@ -61,6 +67,162 @@ namespace DevExpress.Xpo
     }
 }
 
+namespace DevExpress.XtraPrinting
+{
+    public enum ImageSizeMode { ZoomImage }
+
+    /// <summary>
+    /// A print tool; printing does nothing.
+    /// </summary>
+    public class PrintToolBase
+    {
+        /// <summary>
+        /// Prints to the default printer.
+        /// </summary>
+        public void Print()
+        {
+        }
+
+        public void Print(string printerName)
+        {
+        }
+    }
+}
+
+namespace DevExpress.XtraReports.UI
+{
+    using System.Drawing.Printing;
+    using DevExpress.XtraPrinting;
+
+    /// <summary>
+    /// A report; its layout is a .repx template. Loading reads nothing and nothing is drawn.
+    /// </summary>
+    public class XtraReport
+    {
+        public object DataSource { get; set; }
+
+        public void LoadLayout(Stream stream)
+        {
+        }
+    }
+
+    public class ReportPrintTool : PrintToolBase, IDisposable
+    {
+        /// <summary>
+        /// The flag the callers pass (false) changes nothing here.
+        /// </summary>
+        public ReportPrintTool(XtraReport report, bool flag)
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace DevExpress.Pdf
+{
+    /// <summary>
+    /// The printer settings a PDF is printed with.
+    /// </summary>
+    public class PdfPrinterSettings
+    {
+        public PdfPrinterSettings(PrinterSettings settings)
+        {
+        }
+    }
+}
+
+// The WPF document viewers: plain controls that show nothing and print nothing.
+namespace DevExpress.Xpf.PdfViewer
+{
+    using DevExpress.Pdf;
+
+    public class PdfViewerControl : Control
+    {
+        public void Print(PdfPrinterSettings settings)
+        {
+        }
+    }
+}
+
+namespace DevExpress.Xpf.Spreadsheet
+{
+    using System.Windows;
+    using DevExpress.Xpf.RichEdit;
+
+    /// <summary>
+    /// A spreadsheet viewer: setting DocumentSource (the file's bytes) loads it.
+    /// </summary>
+    public class SpreadsheetControl : Control
+    {
+        public static readonly DependencyProperty DocumentSourceProperty = DependencyProperty.Register(
+            nameof(DocumentSource), typeof(object), typeof(SpreadsheetControl),
+            new PropertyMetadata(null, (d, e) => ((SpreadsheetControl)d).DocumentLoaded?.Invoke(d, EventArgs.Empty)));
+
+        public event EventHandler DocumentLoaded;
+
+        public object DocumentSource
+        {
+            get => GetValue(DocumentSourceProperty);
+            set => SetValue(DocumentSourceProperty, value);
+        }
+
+        public ViewerCommands CommandProvider { get; } = new ViewerCommands();
+
+        public void Print(PrinterSettings settings)
+        {
+        }
+    }
+}
+
+namespace DevExpress.Xpf.RichEdit
+{
+    using DevExpress.XtraRichEdit;
+
+    /// <summary>
+    /// A text document viewer: LoadDocument reads the document and raises DocumentLoaded.
+    /// </summary>
+    public class RichEditControl : Control
+    {
+        public event EventHandler DocumentLoaded;
+
+        public ViewerCommands CommandProvider { get; } = new ViewerCommands();
+
+        public void LoadDocument(Stream stream, DocumentFormat format)
+        {
+            DocumentLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Print(PrinterSettings settings)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The viewers' commands; quick printing prints nothing.
+    /// </summary>
+    public class ViewerCommands
+    {
+        public ICommand QuickPrint { get; } = new NoCommand();
+
+        private class NoCommand : ICommand
+        {
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+            public bool CanExecute(object parameter) => true;
+            public void Execute(object parameter)
+            {
+            }
+        }
+    }
+}
+
+namespace DevExpress.XtraRichEdit
+{
+    public enum DocumentFormat { PlainText, OpenXml, Rtf }
+}
+
 // Namespaces the code imports but calls nothing from: only the namespace stands in.
 namespace DevExpress.Utils.Extensions
 {
@@ -70,6 +232,27 @@ namespace DevExpress.Utils.Extensions
 }
 
 namespace DevExpress.XtraRichEdit.Fields.Expression
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Helpers
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace DevExpress.Xpf.Bars
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace DevExpress.XtraSpreadsheet.Printing
 {
     internal static class NamespaceMarker
     {

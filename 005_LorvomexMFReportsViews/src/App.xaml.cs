@@ -24,6 +24,12 @@ using Microsoft.Extensions.DependencyInjection;
 using Sage.PL.Reports.DialogBox.Services;
 using Sage.PL.Reports.Keyboard.Interfaces;
 using Sage.PL.Reports.Keyboard.Services;
+using Sage.PL.Reports.Services.Interfaces.Printing;
+using Sage.PL.Reports.Services.Interfaces.Views;
+using Sage.PL.Reports.Services.Services.Printing;
+using Sage.PL.Reports.Services.Services.Views;
+using Inventory = Lorvomex.MF.Reports.Views.ViewModels.Inventory;
+using InventoryDCOD = Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD;
 
 namespace Lorvomex.MF.Reports.Views
 {
@@ -60,6 +66,8 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<IUserRepository, UserRepository>()
                 .AddSingleton<IMachineCenterRepository, MachineCenterRepository>()
                 .AddSingleton<IOrderRepository, OrderRepository>()
+                .AddSingleton<IBomRepository, BomRepository>()
+                .AddSingleton<IProductsRepository, ProductsRepository>()
                 // Services
                 .AddSingleton<ILoginService, LoginService>()
                 .AddSingleton<ISettingsService, SettingsService>()
@@ -73,6 +81,9 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<IBomService, BomService>()
                 .AddSingleton<ICleanerService, CleanerService>()
                 .AddSingleton<IBarCodesService, BarCodesService>()
+                .AddSingleton<IDocumentService, DocumentService>()
+                .AddSingleton<IProductLabelPrintingService, ProductLabelPrintingService>()
+                .AddSingleton<IPmfViewRegistry, PmfViewRegistry>()
                 // View models
                 .AddSingleton<IShellViewModel, ShellViewModel>()
                 .AddSingleton<LoginViewModel>()
@@ -86,6 +97,26 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<OperationHistoryViewModel>()
                 .AddSingleton<GridUserOperationsViewModel>()
                 .AddSingleton<CardsUserOperationsViewModel>()
+                .AddSingleton<Inventory.GetOrderBomViewModel>()
+                .AddSingleton<Inventory.BomTableViewModel>()
+                .AddSingleton<Inventory.IssueInventoryViewModel>()
+                .AddSingleton<Inventory.IssueCorrectionInventoryViewModel>()
+                .AddSingleton<Inventory.IncomeInventoryViewModel>()
+                .AddSingleton<Inventory.IncomeCorrectionInventoryViewModel>()
+                .AddSingleton<Inventory.IncomeInventoryTrashViewModel>()
+                .AddSingleton<Inventory.Other.AddProductViewModel>()
+                .AddSingleton<Inventory.Other.IncomeDocumentToCorrectSelectionViewModel>()
+                .AddSingleton<Inventory.Other.IncomeDocumentToPrintSelectionViewModel>()
+                .AddSingleton<InventoryDCOD.IssueChoiceSnViewModel>()
+                .AddSingleton<InventoryDCOD.IncomeChoiceSnViewModel>()
+                .AddSingleton<InventoryDCOD.SelectionOperationDCODViewModel>()
+                .AddSingleton<InventoryDCOD.IssueInventoryViewModel>()
+                .AddSingleton<InventoryDCOD.IssueCorrectionInventoryViewModel>()
+                .AddSingleton<InventoryDCOD.IncomeInventoryViewModel>()
+                .AddSingleton<InventoryDCOD.IncomeCorrectionInventoryViewModel>()
+                .AddSingleton<InventoryDCOD.ScannerBomViewModel>()
+                .AddSingleton<InventoryDCOD.PreviewIssueInventoryDocumentViewModel>()
+                .AddSingleton<InventoryDCOD.Other.SerialNumberToPrintSelectionViewModel>()
                 .BuildServiceProvider();
         }
     }

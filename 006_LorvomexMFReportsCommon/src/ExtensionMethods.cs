@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows.Input;
+using CommunityToolkit.Mvvm.Input;
 using System.Windows.Media;
 
 namespace Lorvomex.MF.Reports.Common
@@ -30,6 +32,18 @@ namespace Lorvomex.MF.Reports.Common
         public static bool TrueForEach<T>(this IEnumerable<T> items, Func<T, bool> condition)
         {
             return items.All(condition);
+        }
+
+        /// <summary>
+        /// A command that runs this one and then the action, with the same parameter.
+        /// </summary>
+        public static ICommand Extend(this ICommand command, Action<object> then)
+        {
+            return new RelayCommand<object>(parameter =>
+            {
+                command.Execute(parameter);
+                then(parameter);
+            });
         }
     }
 }

@@ -2,9 +2,26 @@ namespace Lorvomex.MF.Reports.Common
 {
     // The method tags the services hand to their MethodExecutor.
 
+    public enum BomRepositoryMethod
+    {
+        AttachProduct,
+        CanAttachProductToOrderBom,
+        GetBomItems,
+        GetDeliveries,
+        GetIssueDocummentsForOrder,
+        GetValuesForItems
+    }
+
     public enum BomServiceMethod
     {
-        AreIssueDocumentsExists
+        AreIssueDocumentsExists,
+        GetDeliveriesByRwDocumentPosition,
+        GetIncomeDocumentByTypeSerialNumber,
+        GetIncomeDocumentByTypeSerialNumberId,
+        GetIncomeDocumentForCorrection,
+        GetQuantityAfterCorrection,
+        GetTrashDocuments,
+        MakeInventoryDocument
     }
 
     public enum CleanerServiceMethod
@@ -90,6 +107,12 @@ namespace Lorvomex.MF.Reports.Common
         GetOrdersToSelect,
         GetOrderWithAllDependencies,
         SetQtyProduced
+    }
+
+    public enum ProductsRepositoryMethod
+    {
+        GetProductsQueryable,
+        GetUnitItemPriceWGForRecipt
     }
 
     public enum ReportServicesMethod

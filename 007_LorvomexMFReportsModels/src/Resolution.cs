@@ -5,7 +5,7 @@ namespace Lorvomex.MF.Reports.Models
     /// </summary>
     public enum Resolution
     {
-        R1360x768,
-        R1024x768
+        Resolution16_9,
+        Resolution4_3
     }
 }

@@ -39,10 +39,14 @@ namespace Lorvomex.MF.Reports.Services.AutoMapper
                 .ForMember(x => x.PlanDetail, o => o.MapFrom(s => s.ProductionPlanDetail))
                 .ForMember(x => x.OrderOperations, o => o.MapFrom(s => s.ProductionOrderOperations))
                 .ForMember(x => x.QtyProduced, o => o.Ignore())
-                .ForMember(x => x.OperationHistory, o => o.Ignore());
+                .ForMember(x => x.OperationHistory, o => o.Ignore())
+                .ForMember(x => x.SelectedSite, o => o.MapFrom(s => new Site { Id = s.DestSiteID }))
+                .ForMember(x => x.MaterialFlushMethod, o => o.MapFrom(s => (MaterialFlushMethod)(s.MaterialFlushMethod ?? 0)))
+                .ForMember(x => x.BomItems, o => o.Ignore());
             CreateMap<ProductionInventoryItem, Product>();
             CreateMap<ProductionOrderType, OrderType>();
-            CreateMap<ProductionReceipt, Receipt>();
+            CreateMap<ProductionReceipt, Receipt>()
+                .ForMember(x => x.LotSize, o => o.Ignore());
             CreateMap<ProductionPlan, Plan>();
             CreateMap<ProductionPlanDetail, PlanDetail>();
             CreateMap<ProductionPlanDemand, PlanDemand>()

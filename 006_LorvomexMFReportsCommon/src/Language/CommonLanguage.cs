@@ -16,6 +16,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string Continue => "Kontynuuj";
         public string DatabaseNotSelected => "Nie wybrano bazy danych.";
         public string DefaultLabelTemplateNotFoundInProductionManagement => "Nie znaleziono domyślnego szablonu etykiety w Zarządzaniu produkcją.";
+        public string DocumentHasBeenCreated => "Dokument został utworzony.";
         public string DoYouWantToContinue => "Czy chcesz kontynuować?";
         public string DoYouWantToFinishTheOrder => "Czy chcesz zakończyć zlecenie?";
         public string DoYouWantToPrintLabelsForTheReceivedFinishedProduct => "Czy chcesz wydrukować etykiety dla przyjętego wyrobu gotowego?";
@@ -77,12 +78,16 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string TheOrderHasBeenCompleted => "Zlecenie zostało zakończone.";
         public string TheOrderHasNoDefinedWaste => "Zlecenie nie ma zdefiniowanych odpadów.";
         public string TheOrderHasNoIncomeDocument => "Zlecenie nie ma dokumentu przyjęcia wyrobu gotowego.";
+        public string TheProductCannotBeAddedToTheBillOfMaterials => "Nie można dodać tego produktu do listy materiałowej zlecenia.";
+        public string TheQuantityAfterCorrectionMustBeLessThanTheCorrectedQuantity => "Ilość po korekcie musi być mniejsza od ilości korygowanej.";
+        public string TheQuantityToReturnIsGreaterThanTheQuantityIssued => "Ilość do zwrotu jest większa od ilości wydanej:";
         public string ThereAreNoStocksToDeliverTheIndicatedNumberOfSets => "Brak zapasów na wydanie wskazanej liczby kompletów.";
         public string ThereAreStartedOperationsOnTheOrder => "Na zleceniu są rozpoczęte operacje, które nie zostały zgłoszone.";
         public string ThereIsNoViewWithThatName => "Nie ma widoku o takiej nazwie.";
         public string ThereWasAProblemGettingTheDetailsOfTheSelectedWaste => "Wystąpił problem z pobraniem szczegółów wybranego odpadu.";
         public string ThereWasAProblemInPickingUpTheWaste => "Wystąpił problem z pobraniem odpadów.";
         public string ThereWasProblemTryingToChangeTheStatusOfTheOrder => "Wystąpił problem podczas zmiany statusu zlecenia.";
+        public string TheStockDocumentTypeWasNotFound => "Nie znaleziono typu dokumentu magazynowego.";
         public string TheViewWillBeRefreshed => "Widok zostanie odświeżony.";
         public string ToPerformTheSelectedOperationYouMustFirstPerformIt => "Aby wykonać wybraną operację, należy najpierw wykonać operację";
         public string WantToCreateDocument => "Czy chcesz utworzyć dokument?";

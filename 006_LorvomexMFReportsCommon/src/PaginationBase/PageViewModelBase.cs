@@ -13,7 +13,7 @@ namespace Lorvomex.MF.Reports.Common.PaginationBase
     /// </summary>
     public abstract class PageViewModelBase : ObservableObject
     {
-        private CollectionViewSource _viewList;
+        private CollectionViewSource _viewList = new CollectionViewSource();
         private int _currentPage = 1;
         private int _itemPerPage = 1;
         private int _totalPages = 1;

@@ -9,8 +9,11 @@ namespace Lorvomex.MF.Reports.Models.Document
         public string OrderDocNumber { get; set; }
         public int IdItem { get; set; }
         public string ItemCode { get; set; }
+        public string ItemName { get; set; }
         public string ItemUom { get; set; }
+        public int IdDestSite { get; set; }
         public string SiteDestCode { get; set; }
+        public string SiteDestName { get; set; }
         public decimal IncomeQty { get; set; }
         public string Description { get; set; }
     }

@@ -11,6 +11,8 @@ namespace Lorvomex.MF.Reports.Models.Document
         public int IdPosDocumentCorrection { get; set; }
         public int PosDocumentLp { get; set; }
         public int IdSite { get; set; }
+        public string SiteCode { get; set; }
+        public string SiteName { get; set; }
         public int IdItem { get; set; }
         public string ItemCode { get; set; }
         public string ItemName { get; set; }

@@ -5,6 +5,7 @@ namespace Lorvomex.MF.Reports.Models.Order
     using System.Collections.ObjectModel;
     using Lorvomex.MF.Reports.Models.AdditionalField;
     using Lorvomex.MF.Reports.Models.Operation;
+    using Lorvomex.MF.Reports.Models.Site;
 
     /// <summary>
     /// A production order with what the screens and documents read of it.
@@ -17,6 +18,12 @@ namespace Lorvomex.MF.Reports.Models.Order
         public int? ReceiptID { get; set; }
         public int? ParentOrderLineID { get; set; }
         public int DestSiteID { get; set; }
+
+        /// <summary>
+        /// The warehouse the product is received into; the order's destination warehouse at first.
+        /// </summary>
+        public Site SelectedSite { get; set; }
+        public MaterialFlushMethod MaterialFlushMethod { get; set; }
         public decimal? QTYPlanned { get; set; }
         public string ItemUoM { get; set; }
         public string Comments { get; set; }
@@ -42,5 +49,10 @@ namespace Lorvomex.MF.Reports.Models.Order
         /// Finished jobs of the order, filled when the history screen opens.
         /// </summary>
         public ObservableCollection<FinishedJob> OperationHistory { get; set; }
+
+        /// <summary>
+        /// BOM lines as the stock screens hold them, loaded when the first of them opens.
+        /// </summary>
+        public ObservableCollection<BomItem> BomItems { get; set; }
     }
 }

@@ -12,6 +12,7 @@ namespace Lorvomex.MF.Reports.Models.Trash
         public string ItemName { get; set; }
         public string ItemUoM { get; set; }
         public decimal QTYPlanned { get; set; }
+        public decimal UnitPrice { get; set; }
         public int DestSiteId { get; set; }
         public decimal IncomeQuantity { get; set; }
     }

@@ -63,9 +63,10 @@ namespace Lorvomex.MF.Reports.Core.Services
 
         public async Task<T> ShowSelectionView<T>(SelectionParam selectionParam, bool navigationButtonsEnabled, bool logoutEnabled)
         {
-            var selection = Ioc.Default.GetRequiredService<ISelectionViewModel>();
+            ISelectionViewModel selection = null;
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
+                selection = Ioc.Default.GetRequiredService<ISelectionViewModel>();
                 selection.ItemsSource = selectionParam.ItemSource;
                 selection.FirstColumn = selectionParam.FirstColumn;
                 selection.FirstColumnControlTemplate = selectionParam.FirstColumnItemTemplate;

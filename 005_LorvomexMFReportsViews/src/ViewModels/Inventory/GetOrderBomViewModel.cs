@@ -213,7 +213,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 });
                 // The order is closed only on the dialog's positive result. Anything else leaves
                 // it unchanged.
-                if (result == DialogResult.Result)
+                if (result == DialogResult.OK)
                 {
                     if (_orderService.ChangeOrderStatus(_orderRepository.SelectedOrder.ID, Models.OrderStatus.Finished))
                     {

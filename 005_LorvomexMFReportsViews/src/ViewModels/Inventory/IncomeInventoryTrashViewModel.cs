@@ -175,13 +175,13 @@ public class IncomeInventoryTrashViewModel : ObservableObject
         {
             var diagParams = new DialogParams
             {
-                DialogButtons = DialogButtons.No,
+                DialogButtons = DialogButtons.YesNo,
                 Text = $"Ilość przyjętego odpadu uległa zmienia z {oldQuantity} na {newQuantity}, czy chcesz kontunować?"
             };
             if (_dialogService.ShowDialog(diagParams) == DialogResult.No) return;
         }
 
-        var diagParams2 = new DialogParams { DialogButtons = DialogButtons.No, Text = LanguageManager.CommonManager.WantToCreateDocument };
+        var diagParams2 = new DialogParams { DialogButtons = DialogButtons.YesNo, Text = LanguageManager.CommonManager.WantToCreateDocument };
         if (_dialogService.ShowDialog(diagParams2) == DialogResult.No) return;
 
         ProgressBarText = $"{LanguageManager.CommonManager.TheDocumentIsBeingIssued}";

@@ -1,5 +1,3 @@
-using Sage.PL.Reports.DialogBox.Interfaces;
-using Sage.PL.Reports.Dialogs;
 using Sage.PL.Reports.Keyboard.Interfaces;
 using Sage.PL.Reports.Services.Interfaces.Printing;
 using Sage.PL.Reports.Services.Interfaces.Views;
@@ -7,7 +5,6 @@ using Sage.PL.Reports.Services.Services.Views;
 using Lorvomex.MF.Reports.Common;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Common.Navigation;
-using Lorvomex.MF.Reports.Core.VectorIcons;
 using Lorvomex.MF.Reports.Entities;
 using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.ILocator;
@@ -34,7 +31,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows;
 using System.Text.RegularExpressions;
-using Lorvomex.MF.Reports.Core.Views;
 using System.Drawing.Printing;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
@@ -208,10 +204,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     // failure reading the setting falls back to 4x3.
                     switch (resolution)
                     {
-                        case Resolution.Sixteen:
+                        case Resolution.Resolution16_9:
                             ViewManger = new ViewManger16x9();
                             break;
-                        case Resolution.Four:
+                        case Resolution.Resolution4_3:
                             ViewManger = new ViewManager4x3();
                             break;
                     }
@@ -260,9 +256,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             if (qtyPlannedOld != qtyPlannedNew)
                 if (_dialogService.ShowDialog(new DialogParams()
                 {
-                    DialogButtons = DialogButtons.NO_YY,
+                    DialogButtons = DialogButtons.YesNo,
                     Text = $"Ilość wyprodukowana uległa zmienie z {qtyPlannedOld} na {qtyPlannedNew}, Czy chcesz kontunouwać przyjęcie?"
-                }) == DialogResult.NO)
+                }) == DialogResult.No)
                     return;
 
             var blockIncomeOfMoreThanPlannedForLotSize = SettingsService.GetProductionSetting(Defs.ParametersBlockIncomeOfMoreThanPlannedForLotSize);
@@ -312,9 +308,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
             if (_dialogService.ShowDialog(new DialogParams()
             {
-                DialogButtons = DialogButtons.NO_YY,
+                DialogButtons = DialogButtons.YesNo,
                 Text = LanguageManager.CommonManager.WantToCreateDocument
-            }) == DialogResult.NO)
+            }) == DialogResult.No)
                 return;
 
             ProgressBarText = LanguageManager.CommonManager.TheDocumentIsBeingIssued ?? "";
@@ -403,10 +399,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             {
                 Text = $"{LanguageManager.CommonManager.DoYouWantToPrintLabelsForTheReceivedFinishedProduct}\n{LanguageManager.CommonManager.Quantity}: {IncomeQuantity}",
                 TextAlignment = System.Windows.TextAlignment.Left,
-                DialogButtons = DialogButtons.NO_YY
+                DialogButtons = DialogButtons.YesNo
             });
 
-            if (dialogResult == DialogResult.YES)
+            if (dialogResult == DialogResult.Yes)
             {
                 if (LastDocumentInfo != null)
                 {
@@ -505,12 +501,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 DialogResult dialogResult = _dialogService.ShowDialog(new DialogParams()
                 {
                     Text = LanguageManager.CommonManager.DoYouWantToFinishTheOrder ?? "",
-                    DialogButtons = DialogButtons.NO_YY
+                    DialogButtons = DialogButtons.YesNo
                 });
 
-                if (dialogResult == DialogResult.YES)
+                if (dialogResult == DialogResult.Yes)
                 {
-                    if (_orderService.ChangeOrderStatus(OrderRepository.SelectedOrder?.ID ?? -1, OrderStatus.END_OF_WORK))
+                    if (_orderService.ChangeOrderStatus(OrderRepository.SelectedOrder?.ID ?? -1, OrderStatus.Finished))
                     {
                         IShellViewModel vm = Ioc.Default.GetRequiredService<IShellViewModel>();
 

@@ -48,7 +48,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         public IssueCorrectionInventoryView View;
 
         // states
-        private InventoryIssueViewState _viewState = InventoryIssueViewState.Normal;
+        private InventoryIssueViewState _viewState = InventoryIssueViewState.New;
         private int _lastActviePage;
 
         // collections
@@ -162,11 +162,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     // or null on the first load; only an exception falls back to 4x3.
                     switch (SettingsService.GetSettingResolution())
                     {
-                        case Resolution.R1360x768:
+                        case Resolution.Resolution16_9:
                             ViewManger = new Sage.PL.Reports.Services.Services.Views.ViewManger16x9();
                             break;
 
-                        case Resolution.R1024x768:
+                        case Resolution.Resolution4_3:
                             ViewManger = new Sage.PL.Reports.Services.Services.Views.ViewManager4x3();
                             break;
                     }
@@ -178,7 +178,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 ModePresentation = SettingsService.GetSettingPresentationBomItem();
 
                 // Refresh data and fetch tools in each bom item
-                _viewState = InventoryIssueViewState.Normal;
+                _viewState = InventoryIssueViewState.New;
                 RefreshView();
 
                 // init pagination and load pages
@@ -271,7 +271,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 // Only a No answer cancels; any other dialog result goes on to create the
                 // document.
                 if (_dialogSerivce.ShowDialog(new Lorvomex.MF.Reports.Models.DialogBox.DialogParams()
-                { DialogButtons = Models.DialogBox.DialogButtons.No, Text = LanguageManager.CommonManager.WantToCreateDocument }) == DialogResult.No)
+                { DialogButtons = Models.DialogBox.DialogButtons.YesNo, Text = LanguageManager.CommonManager.WantToCreateDocument }) == DialogResult.No)
                     return;
                 ProgressBarText = LanguageManager.CommonManager.TheDocumentIsBeingIssued ?? "";
                 ProgressBarVisibility = System.Windows.Visibility.Visible;
@@ -315,7 +315,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 _dialogSerivce.ShowMessage(LanguageManager.CommonManager.NoPermission??"");
                 return;
             }
-            if (ViewState == InventoryIssueViewState.SelectInventory)
+            if (ViewState == InventoryIssueViewState.First)
             {
                 ViewList.Source = BomItems.Where(c => c.InventoryStates.Any(z => z.QtyCollected > 0)).ToList();
                 // Goes back to the page that was open before location selection; _lastActviePage
@@ -328,7 +328,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 // Page count comes from BomItems with collected stock, matching the Source set
                 // just above.
                 TotalPages = CalculateTotalPages(BomItems.Count(c => c.InventoryStates.Any(z => z.QtyCollected > 0)));
-                ViewState = InventoryIssueViewState.Normal;
+                ViewState = InventoryIssueViewState.New;
 
                 if (SelectedItem != null)
                 {
@@ -336,13 +336,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         sibelement.IsSelected = false;
                 }
             }
-            else if (ViewState != InventoryIssueViewState.SelectInventory)
+            else if (ViewState != InventoryIssueViewState.First)
             {
                 // Location selection mode can only start with a BOM item selected; otherwise the
                 // view stays as it is.
                 if (SelectedItem != null)
                 {
-                    TotalPages = CalculateTotalPages(BomItems.Count(c => c.InventoryStates.Any(z => z.QtyCollected > 0)));
+                    TotalPages = CalculateTotalPages(SelectedItem.InventoryStates.Count(x => x.QtyCollected > 0));
                     ViewList.Source = SelectedItem.InventoryStates.Where(x => x.QtyCollected > 0).ToList();
                     // The current page is saved so that leaving location selection can go back to
                     // it.
@@ -350,7 +350,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     ViewList.Filter += View_Filter;
                     CurrentPage = 1;
                     ItemPerPage = ViewManger.ItemsPerPage;
-                    ViewState = InventoryIssueViewState.SelectInventory;
+                    ViewState = InventoryIssueViewState.First;
                     foreach (var sibelement in SelectedItem.InventoryStates.Where(x => x.IsSelected))
                         sibelement.IsSelected = false;
                 }

@@ -5,7 +5,7 @@ using Sage.PL.Reports.DialogBox.Services;
 using Sage.PL.Reports.Keyboard.Interfaces;
 using Sage.PL.Reports.Services.Interfaces.Views;
 using Sage.PL.Reports.Services.Services.Views;
-using Lorvomex.MF.Reports.Common.ExtensionMethods;
+using Lorvomex.MF.Reports.Common;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Common.PaginationBase;
 using Lorvomex.MF.Reports.Common.PaginationBase.Commands;
@@ -16,7 +16,6 @@ using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Interface.IViewModel;
 using Lorvomex.MF.Reports.Models;
 using Lorvomex.MF.Reports.Models.DialogBox;
-using Lorvomex.MF.Reports.Models.InventoryDCOD;
 using Lorvomex.MF.Reports.Models.Order;
 using Lorvomex.MF.Reports.Models.Site;
 using Lorvomex.MF.Reports.Models.Utils;
@@ -323,7 +322,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 return;
             var resultDialog = _dialogSerivce.ShowDialog(new DialogParams()
             { DialogButtons = DialogButtons.YesNo, Text = LanguageManager.CommonManager.WantToCreateDocument });
-            if (resultDialog == DialogResult.NO)
+            if (resultDialog == DialogResult.No)
                 return;
             ProgressBarText = LanguageManager.CommonManager.TheDocumentIsBeingIssued ?? "";
             ProgressBarVisibility = Visibility.Visible;
@@ -806,7 +805,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 {
                     // Set counts keep at most four decimals, e.g. 1.23456 becomes 1.2346.
                     numberOfSet = Math.Round(numberOfSet, 4);
-                    if (returnParameters.DialogResult == DialogResult.YES)
+                    if (returnParameters.DialogResult == DialogResult.Yes)
                         if (OrderRepository.SelectedOrder.MaterialFlushMethod == MaterialFlushMethod.Automatically)
                         {
                             // In automatic flush mode, only real items are checked; the New
@@ -836,11 +835,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     // with 2 sets adds 5.
                     foreach (var item in OrderRepository.SelectedOrder.BomItems)
                     {
-                        if (returnParameters.DialogResult == DialogResult.YES)
+                        if (returnParameters.DialogResult == DialogResult.Yes)
                         {
                             item.QuantityToRelease += (double) item.UnitQTY * numberOfSet;
                         }
-                        else if (returnParameters.DialogResult == DialogResult.NO)
+                        else if (returnParameters.DialogResult == DialogResult.No)
                         {
                             // Subtracting never takes an item below zero: a result of zero or less
                             // sets it to 0.
@@ -878,7 +877,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         return;
                     // Each set is UnitQTY units of this item, e.g. UnitQTY 2 with 3 sets gives 6.
                     double numbers = (double)item.UnitQTY * numberOfSet;
-                    if (returnParameters.DialogResult == DialogResult.YES)
+                    if (returnParameters.DialogResult == DialogResult.Yes)
                     {
                         var prevValue = delivery.QuantityToRelease;
                         delivery.QuantityToRelease += numbers;
@@ -886,11 +885,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         // keeping the two in step.
                         item.QuantityToRelease += delivery.QuantityToRelease - prevValue;
                     }
-                    else if (returnParameters.DialogResult == DialogResult.NO)
+                    else if (returnParameters.DialogResult == DialogResult.No)
                     {
                         var prevValue = delivery.QuantityToRelease;
                         delivery.QuantityToRelease -= numbers;
-                        item.QuantityToRelease -= delivery.QuantityToRelease - prevValue;    
+                        item.QuantityToRelease += delivery.QuantityToRelease - prevValue;
                     }
                 }
 
@@ -1014,7 +1013,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         else
                         {
                             selectedDelivery.QuantityToRelease = 0;
-                            availableQuantity -= newQty;
+                            availableQuantity = newQty;
                         }
                     }
 

@@ -548,7 +548,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     // After the status changes, the app navigates home first and then clears the
                     // selected order and removes the top-bar button, so this screen no longer
                     // offers to finish an order that is already closed.
-                    if (_orderService.ChangeOrderStatus(_orderRepository.SelectedOrder?.ID ?? -1, OrderStatus.Finalized))
+                    if (_orderService.ChangeOrderStatus(_orderRepository.SelectedOrder?.ID ?? -1, OrderStatus.Finished))
                     {
                         var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
                         _dialogService.ShowMessage(LanguageManager.CommonManager.TheOrderHasBeenCompleted ?? "");

@@ -11,8 +11,6 @@ using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Interface.ILocator;
 using Lorvomex.MF.Reports.Models.Order;
-using Lorvomex.MF.Reports.Views.ViewModels.IssueCorrection;
-using Lorvomex.MF.Reports.Views.ViewModels.IssueInventory;
 using Lorvomex.MF.Reports.Views.Views.InventoryDCOD;
 using Sage.PL.Reports.Keyboard.Interfaces;
 

@@ -12,7 +12,6 @@ using Lorvomex.MF.Reports.Models.Document;
 using Lorvomex.MF.Reports.Models.Order;
 using Lorvomex.MF.Reports.Models.Site;
 using Lorvomex.MF.Reports.Views.Views.InventoryDCOD;
-using Lorvomex.MF.Reports.Views.Views.Order.SerialNumber;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -533,8 +532,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     Unloaded();
                     Loaded();
                 }
+                else _dialogService.ShowMessage("Problem z wystawianiem dokumentów\n nie wszystkie dokumenty zostały wystawione poprawnie");
             }
-            else _dialogService.ShowMessage("Problem z wystawianiem dokumentów\n nie wszystkie dokumenty zostały wystawione poprawnie");
         }
         private void ClearSerachFiled()
         {

@@ -874,9 +874,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     Unloaded();
                     Loaded();
                 }
+                else
+                    _dialogService.ShowMessage("Błąd podczas wystawiania dokumentu");
             }
-            else
-                _dialogService.ShowMessage("Błąd podczas wystawiania dokumentu");
         }
 
         private void ShowInventoryDoc()

@@ -164,7 +164,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             if (InfoToDocument == null || NumberSerial == null)
             {
                 _dialogService.ShowMessage("Brak informacji o pozycji");
-                Close("no");
+                View.DialogResult = false;
+                return;
             }
 
             // Snapshot of the cart references taken before any edits. The entries are shared

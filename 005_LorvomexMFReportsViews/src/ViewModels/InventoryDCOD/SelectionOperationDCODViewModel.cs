@@ -89,7 +89,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 if (info != null)
                 {
 
-                    Order = _orderBomServices.GetOrderInfo(_orderRepository.SelectedNumberSerialId.Value);
+                    Order = _orderBomServices.GetOrderInfo(info.IdOrder);
                     NumberSerial = info;
                 }
             }

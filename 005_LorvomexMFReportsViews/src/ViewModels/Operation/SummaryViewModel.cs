@@ -77,7 +77,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     NoButtonText = LanguageManager.CommonManager.Cancel ?? "",
                     Text = job?.CommentsV2,
                     TextLength = 200,
-                    Resolution = Resolution.R1360x768,
+                    Resolution = Resolution.Resolution16_9,
                     LabelVisibility = Visibility.Visible
                 }, NoteDialogClosedCommand, _keyboardServices.OpenKeyboardCommand, _keyboardServices.SetFocusedControlCommand);
             });

@@ -179,7 +179,8 @@ public class AddProductViewModel : ObservableObject
         var newBomItem = _orderRepository.SelectedOrder.BomItems.FirstOrDefault(x => x.BomItemState == BomItemState.New);
         if (newBomItem == null)
         {
-            _orderRepository.SelectedOrder.BomItems.Add(new BomItem { BomItemState = BomItemState.New });
+            newBomItem = new BomItem { BomItemState = BomItemState.New };
+            _orderRepository.SelectedOrder.BomItems.Add(newBomItem);
         }
 
 

@@ -1,0 +1,25 @@
+using CommunityToolkit.Mvvm.DependencyInjection;
+using Lorvomex.MF.Reports.Views.ViewModels.Inventory;
+using System.Windows.Controls;
+
+namespace Lorvomex.MF.Reports.Views.Views.Inventory
+{
+    /// <summary>
+    /// Interaction logic for GetOrderBomView.xaml
+    /// </summary>
+    public partial class GetOrderBomView : UserControl
+    {
+        public GetOrderBomView()
+        {
+            GetOrderBomViewModel ViewModel = Ioc.Default.GetService<GetOrderBomViewModel>();
+
+            // View is handed over before DataContext and InitializeComponent, so it is set before
+            // any binding runs.
+            ViewModel.View = this;
+            //Ustawianie kontekstu
+            this.DataContext = ViewModel;
+
+            InitializeComponent();
+        }
+    }
+}

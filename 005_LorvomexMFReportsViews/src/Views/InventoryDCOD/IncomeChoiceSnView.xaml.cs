@@ -1,0 +1,25 @@
+using CommunityToolkit.Mvvm.DependencyInjection;
+using Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD;
+using System.Windows.Controls;
+
+namespace Lorvomex.MF.Reports.Views.Views.InventoryDCOD
+{
+    /// <summary>
+    /// Interaction logic for IncomeChoiceSnView.xaml
+    /// </summary>
+    public partial class IncomeChoiceSnView : UserControl
+    {
+        public IncomeChoiceSnView()
+        {
+            IncomeChoiceSnViewModel ViewModel = Ioc.Default.GetService<IncomeChoiceSnViewModel>();
+
+            // View is handed over before DataContext and InitializeComponent; the view model sizes
+            // its tiles from this view and GridItem when it loads.
+            ViewModel.View = this;
+            //Ustawianie kontekstu
+            this.DataContext = ViewModel;
+
+            InitializeComponent();
+        }
+    }
+}

@@ -100,10 +100,43 @@ namespace DevExpress.XtraReports.UI
     public class XtraReport
     {
         public object DataSource { get; set; }
+        public float PageWidth { get; set; } = 850;
+        public float PageHeight { get; set; } = 1100;
+        public Margins Margins { get; set; } = new Margins(100, 100, 100, 100);
+        public List<Band> Bands { get; } = new List<Band>();
 
         public void LoadLayout(Stream stream)
         {
         }
+    }
+
+    public class XRControl
+    {
+        public float WidthF { get; set; }
+        public float HeightF { get; set; }
+    }
+
+    public class XRPictureBox : XRControl
+    {
+        public System.Drawing.Image Image { get; set; }
+        public ImageSizeMode Sizing { get; set; }
+    }
+
+    public class Band : XRControl
+    {
+        public List<XRControl> Controls { get; } = new List<XRControl>();
+    }
+
+    public class DetailBand : Band
+    {
+    }
+
+    public class PageHeaderBand : Band
+    {
+    }
+
+    public class PageFooterBand : Band
+    {
     }
 
     public class ReportPrintTool : PrintToolBase, IDisposable

@@ -13,6 +13,7 @@ using Lorvomex.MF.Reports.Repository;
 using Lorvomex.MF.Reports.Repository.ObsoleteRepository;
 using Lorvomex.MF.Reports.Services;
 using Lorvomex.MF.Reports.Services.AutoMapper;
+using Lorvomex.MF.Reports.Views.ViewModels.Documentation;
 using Lorvomex.MF.Reports.Views.ViewModels.Home;
 using Lorvomex.MF.Reports.Views.ViewModels.Login;
 using Lorvomex.MF.Reports.Views.ViewModels.Operation;
@@ -117,6 +118,8 @@ namespace Lorvomex.MF.Reports.Views
                 .AddSingleton<InventoryDCOD.ScannerBomViewModel>()
                 .AddSingleton<InventoryDCOD.PreviewIssueInventoryDocumentViewModel>()
                 .AddSingleton<InventoryDCOD.Other.SerialNumberToPrintSelectionViewModel>()
+                .AddSingleton<GetOrderDocumentationViewModel>()
+                .AddSingleton<DocumentationViewModel>()
                 .BuildServiceProvider();
         }
     }

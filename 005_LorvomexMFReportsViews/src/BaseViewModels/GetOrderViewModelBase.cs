@@ -1,7 +1,9 @@
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.Input;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.ILocator;
@@ -40,9 +42,28 @@ namespace Lorvomex.MF.Reports.Views.BaseViewModels
             _userRepository = userRepository;
             OrderRepository = orderRepository;
             LanguageManager = languageManager;
+            FindOrderCommand = new RelayCommand(() => GetOrderByText(OrderText));
+            ChooseOrderCommand = new AsyncRelayCommand(async () =>
+            {
+                await SelectOrdersFromList();
+                if (OrderRepository.SelectedOrder != null) _navigationService.ReturnCommand.Execute(null);
+            });
+            LastOrderCommand = new RelayCommand(() =>
+            {
+                OrderText = LastOrderNumber;
+                GetOrderByText(OrderText);
+            });
         }
 
         public IOrderRepository OrderRepository { get; }
+
+        /// <summary>
+        /// The order choice a screen offers: by the number in OrderText, from the list, or the
+        /// last one.
+        /// </summary>
+        public ICommand FindOrderCommand { get; }
+        public ICommand ChooseOrderCommand { get; }
+        public ICommand LastOrderCommand { get; }
         public ILanguageManager LanguageManager { get; }
 
         public string OrderText

@@ -39,7 +39,8 @@ namespace Sage.PL.Reports.DialogBox.Views
                 MessageText.TextAlignment = dialogParams.TextAlignment;
             }
 
-            bool yesNo = _buttons == DialogButtons.YesNo;
+            bool yesNo = _buttons == DialogButtons.YesNo || _buttons == DialogButtons.YesNoCancel;
+            CancelButton.Visibility = _buttons == DialogButtons.YesNoCancel ? Visibility.Visible : Visibility.Collapsed;
             PositiveButton.Content = !string.IsNullOrEmpty(dialogParams.YesButtonText) ? dialogParams.YesButtonText : yesNo ? "Tak" : "OK";
             NegativeButton.Content = !string.IsNullOrEmpty(dialogParams.NoButtonText) ? dialogParams.NoButtonText : yesNo ? "Nie" : "Anuluj";
             NegativeButton.Visibility = _buttons == DialogButtons.ButtonBarButtonOk ? Visibility.Collapsed : Visibility.Visible;
@@ -66,12 +67,17 @@ namespace Sage.PL.Reports.DialogBox.Views
 
         private void PositiveButton_Click(object sender, RoutedEventArgs e)
         {
-            CloseWith(_buttons == DialogButtons.YesNo ? DialogBoxResult.Yes : DialogBoxResult.OK);
+            CloseWith(_buttons == DialogButtons.YesNo || _buttons == DialogButtons.YesNoCancel ? DialogBoxResult.Yes : DialogBoxResult.OK);
         }
 
         private void NegativeButton_Click(object sender, RoutedEventArgs e)
         {
-            CloseWith(_buttons == DialogButtons.YesNo ? DialogBoxResult.No : DialogBoxResult.Cancel);
+            CloseWith(_buttons == DialogButtons.YesNo || _buttons == DialogButtons.YesNoCancel ? DialogBoxResult.No : DialogBoxResult.Cancel);
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            CloseWith(DialogBoxResult.Cancel);
         }
 
         private void CloseWith(DialogBoxResult result)

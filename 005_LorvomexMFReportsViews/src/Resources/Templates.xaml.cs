@@ -1,5 +1,6 @@
 using System.Windows;
 using CommunityToolkit.Mvvm.DependencyInjection;
+using Lorvomex.MF.Reports.Views.ViewModels.Inventory;
 using Lorvomex.MF.Reports.Views.ViewModels.Operation;
 
 namespace Lorvomex.MF.Reports.Views.Resources
@@ -17,6 +18,11 @@ namespace Lorvomex.MF.Reports.Views.Resources
         private void ShowNoteKeyboard_OnClick(object sender, RoutedEventArgs e)
         {
             Ioc.Default.GetService<SummaryViewModel>()?.ShowKeyboardForNoteCommand.Execute(null);
+        }
+
+        private void PrinterOption_OnClick(object sender, RoutedEventArgs e)
+        {
+            Ioc.Default.GetService<IncomeInventoryViewModel>()?.PrinterSelectedCommand.Execute(((FrameworkElement)sender).DataContext);
         }
     }
 }

@@ -11,12 +11,14 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string ChangeWarehouse => "Zmień magazyn";
         public string ChildOrder => "Zlecenie podrzędne";
         public string ChooseLabel => "Wybierz etykietę";
+        public string ChoosePrinter => "Wybierz drukarkę";
         public string ColumnCount => "Liczba kolumn";
         public string Comments => "Uwagi";
         public string ConversionFactor => "Przelicznik";
         public string CreateDocument => "Wystaw dokument";
         public string CurrentQuantity => "Ilość po dotychczasowych korektach";
         public string Database => "Baza danych";
+        public string DefaultPrinter => "Drukarka domyślna";
         public string Deliveries => "Dostawy";
         public string Delivery => "Dostawa";
         public string DeliveryDate => "Data dostawy";
@@ -31,6 +33,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string FinishOrder => "Zakończ zlecenie";
         public string GoToSelectedItem => "Pokaż zaznaczoną pozycję";
         public string Home => "Start";
+        public string HowToPrint => "Wybrać drukarkę czy wydrukować od razu na drukarce domyślnej?";
         public string InventoryIncome => "Przyjęcie wyrobu gotowego";
         public string InventoryIncomeCorrection => "Korekta przyjęcia";
         public string InventoryIssue => "Wydanie materiałów";
@@ -44,6 +47,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string Lp => "Lp.";
         public string Materials => "Materiały";
         public string NewOperation => "Nowa operacja";
+        public string NoDocumentation => "Brak dokumentacji dla wybranego zlecenia.";
         public string NoMaterialsToReturn => "Brak materiałów do zwrotu";
         public string NoOperations => "Brak operacji";
         public string Note => "Notatka";
@@ -62,6 +66,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string QuantityIssued => "Ilość wydana";
         public string QuantityToIssue => "Ilość do wydania";
         public string QuantityToReturn => "Ilość do zwrotu";
+        public string QuickPrint => "Szybki wydruk";
         public string Refresh => "Odśwież";
         public string Remove => "Usuń";
         public string Return => "Powrót";
@@ -81,6 +86,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string StartDate => "Rozpoczęcie";
         public string Stock => "Stan";
         public string Stop => "Wstrzymaj";
+        public string TechnologyCard => "Karta technologiczna";
         public string UnitQuantity => "Ilość na komplet";
         public string UoM => "J.m.";
         public string ViewSettings => "Ustawienia widoku";

@@ -33,5 +33,11 @@ namespace Lorvomex.MF.Reports.Interface.ILocator
         /// there; the navigation buttons and the logout stay as the flags say while it is shown.
         /// </summary>
         Task<T> ShowSelectionView<T>(SelectionParam selectionParam, bool navigationButtonsEnabled, bool logoutEnabled);
+
+        /// <summary>
+        /// Shows the documentation screen with the attachments of this kind; unless showWhenEmpty,
+        /// the worker is told and stays when there are none.
+        /// </summary>
+        void GoToDocumentation(GetDocumentationFor documentationFor, bool showWhenEmpty);
     }
 }

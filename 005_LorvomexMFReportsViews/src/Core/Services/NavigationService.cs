@@ -5,8 +5,11 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
+using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Common.Navigation;
+using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.ILocator;
+using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Interface.IViewModel;
 using Lorvomex.MF.Reports.Models;
 
@@ -20,15 +23,21 @@ namespace Lorvomex.MF.Reports.Core.Services
     public class NavigationService : ObservableObject, INavigationService
     {
         private readonly IViewsLocator _views;
+        private readonly IDocumentService _documentService;
+        private readonly IDialogService _dialogService;
+        private readonly ILanguageManager _languageManager;
         private readonly ICommand _backCommand;
         private readonly List<NavigationDataTemplate> _history = new List<NavigationDataTemplate>();
         private NavigationDataTemplate _selectedView;
         private string _title;
         private ICommand _returnCommand;
 
-        public NavigationService(IViewsLocator views)
+        public NavigationService(IViewsLocator views, IDocumentService documentService, IDialogService dialogService, ILanguageManager languageManager)
         {
             _views = views;
+            _documentService = documentService;
+            _dialogService = dialogService;
+            _languageManager = languageManager;
             _backCommand = new RelayCommand(GoBack);
             _returnCommand = _backCommand;
             SetViewCommand = new RelayCommand<object>(view =>
@@ -84,6 +93,18 @@ namespace Lorvomex.MF.Reports.Core.Services
             while (selection.IsActive)
                 await Task.Delay(100);
             return selection.Result is T result ? result : default;
+        }
+
+        public void GoToDocumentation(GetDocumentationFor documentationFor, bool showWhenEmpty)
+        {
+            _documentService.SetGetDocumentationFor(documentationFor);
+            if (!showWhenEmpty && !_documentService.DoesDocumentExists())
+            {
+                _dialogService.ShowMessage(_languageManager.MainManager.NoDocumentation);
+                return;
+            }
+
+            SelectedView = _views.Documentation;
         }
 
         private void GoBack()

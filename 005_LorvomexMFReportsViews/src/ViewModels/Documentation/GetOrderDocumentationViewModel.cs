@@ -110,13 +110,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
             switch (DocumentationTypeToggled)
             {
                 case DocumentationTypeToggled.ReceiptToggled:
-                    _documentService.SetGetDocumentationFor(GetDocumentationFor.ReceiptProcess);
+                    _documentService.SetGetDocumentationFor(GetDocumentationFor.Receipt);
                     break;
                 case DocumentationTypeToggled.OrderToggled:
-                    _documentService.SetGetDocumentationFor(GetDocumentationFor.OrderProcess);
+                    _documentService.SetGetDocumentationFor(GetDocumentationFor.Order);
                     break;
                 case DocumentationTypeToggled.OperationToggled:
-                    _documentService.SetGetDocumentationFor(GetDocumentationFor.OperationProcess);
+                    _documentService.SetGetDocumentationFor(GetDocumentationFor.OperationTemplate);
                     break;
                 default:
                     break;
@@ -140,6 +140,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
         {
             DocumentationTypeToggled toggle;
 
+            // CanExecute checks the toggle held, so the pressed one is held first.
+            if (arg is DocumentationTypeToggled pressed)
+                DocumentationTypeToggled = pressed == DocumentationTypeToggled.None ? DocumentationTypeToggled.ReceiptToggled : pressed;
             if (arg != null && arg is DocumentationTypeToggled && CanExecute())
             {
                 toggle = (DocumentationTypeToggled)arg;
@@ -149,11 +152,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
                     case DocumentationTypeToggled.ReceiptToggled:
                     // A None parameter is handled as a receipt press.
                     case DocumentationTypeToggled.None:
-                        TogglePressed(orderToggled: true);
+                        TogglePressed(receiptToggled: true);
                         DocumentationTypeToggled = DocumentationTypeToggled.ReceiptToggled;
                         break;
                     case DocumentationTypeToggled.OrderToggled:
-                        TogglePressed(receiptToggled: true);
+                        TogglePressed(orderToggled: true);
                         DocumentationTypeToggled = DocumentationTypeToggled.OrderToggled;
                         break;
                     case DocumentationTypeToggled.OperationToggled:

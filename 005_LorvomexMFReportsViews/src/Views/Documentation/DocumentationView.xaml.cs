@@ -8,9 +8,7 @@ using DevExpress.XtraReports.UI;
 using DevExpress.XtraRichEdit;
 using DevExpress.XtraSpreadsheet.Printing;
 using Microsoft.Win32;
-using Lorvomex.MF.Reports.Common.Enums;
 using Lorvomex.MF.Reports.Common.Navigation;
-using Lorvomex.MF.Reports.DesignSystem.Services;
 using Lorvomex.MF.Reports.Models.Attachment;
 using Lorvomex.MF.Reports.Models.DialogBox;
 using Lorvomex.MF.Reports.Models.User;
@@ -134,7 +132,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                                     var result = documentationViewModel.AskForPrinterSelection();
                                     switch (result)
                                     {
-                                        case DialogResult.YES:
+                                        case DialogResult.Yes:
 
                                             List<DocPrinterOption> printers = new();
 
@@ -164,11 +162,11 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                                                 }, true, true).ConfigureAwait(true);
                                             break;
 
-                                        case DialogResult.NO:
+                                        case DialogResult.No:
                                             editControl.CommandProvider.QuickPrint.Execute(null);
                                             break;
 
-                                        case DialogResult.CANCEL:
+                                        case DialogResult.Cancel:
                                             break;
                                     };
                                 }), x => x.AttachmentPrinting);
@@ -269,7 +267,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                 var result = documentationViewModel1.AskForPrinterSelection();
                 switch (result)
                 {
-                    case DialogResult.YES:
+                    case DialogResult.Yes:
 
                         List<ImagePrinterOption> printers = new();
 
@@ -295,11 +293,11 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                             }, true, true);
                         break;
 
-                    case DialogResult.NO:
+                    case DialogResult.No:
                         tool.Print();
                         break;
 
-                    case DialogResult.CANCEL:
+                    case DialogResult.Cancel:
                         break;
                 };
             }
@@ -368,7 +366,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                             var result = documentationViewModel.AskForPrinterSelection();
                             switch (result)
                             {
-                                case DialogResult.YES:
+                                case DialogResult.Yes:
 
                                     List<XlsPrinterOption> printers = new();
 
@@ -394,11 +392,11 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                                         }, true, true);
                                     break;
 
-                                case DialogResult.NO:
+                                case DialogResult.No:
                                     spreadsheetControl.CommandProvider.QuickPrint.Execute(null);
                                     break;
 
-                                case DialogResult.CANCEL:
+                                case DialogResult.Cancel:
                                     break;
                             };
                         }), x => x.AttachmentPrinting);

@@ -35,14 +35,8 @@ namespace Lorvomex.MF.Reports.Data.DbContext
         public DbSet<ProductionReceipt> ProductionReceipts { get; set; }
         public DbSet<ProductionInventory> ProductionInventories { get; set; }
         public DbSet<ProductionInventoryItem> ProductionInventoryItems { get; set; }
-        public DbSet<ProductionInventoryItemGroup> ProductionInventoryItemGroups { get; set; }
         public DbSet<ProductionProductLabel> ProductionProductLabels { get; set; }
-        public DbSet<ProductionDeliveryReservation> ProductionDeliveryReservations { get; set; }
         public DbSet<ProductionDeliveryPwRelation> ProductionDeliveryPwRelations { get; set; }
-        public DbSet<ProductionPlan> ProductionPlans { get; set; }
-        public DbSet<ProductionPlanDetail> ProductionPlanDetails { get; set; }
-        public DbSet<ProductionPlanDemand> ProductionPlanDemands { get; set; }
-        public DbSet<ProductionOperation> ProductionOperations { get; set; }
         public DbSet<ProductionMachine> ProductionMachines { get; set; }
         public DbSet<ProductionMachineCenter> ProductionMachineCenters { get; set; }
         public DbSet<ProductionSite> ProductionSites { get; set; }
@@ -52,7 +46,6 @@ namespace Lorvomex.MF.Reports.Data.DbContext
         public DbSet<ProductionNotesOperation> ProductionNotesOperations { get; set; }
         public DbSet<ProductionPanelSettings> ProductionPanelSettings { get; set; }
         public DbSet<ProductionSysSettings> ProductionSysSettings { get; set; }
-        public DbSet<ProductionSysUserLock> ProductionSysUserLocks { get; set; }
         public DbSet<VExtStockDocTypes> VExtStockDocTypes { get; set; }
         public DbSet<VExtItemsQTY> VExtItemsQTYs { get; set; }
         public DbSet<ProductionOrderAttachments> ProductionOrderAttachments { get; set; }
@@ -60,10 +53,7 @@ namespace Lorvomex.MF.Reports.Data.DbContext
         public DbSet<ProductionOperationAttachments> ProductionOperationAttachments { get; set; }
         public DbSet<ProductionReceiptAttachments> ProductionReceiptAttachments { get; set; }
         public DbSet<ProductionReceiptOperationAttachments> ProductionReceiptOperationAttachments { get; set; }
-        public DbSet<StUser> StUsers { get; set; }
         public DbSet<UserRightsToDepartments> UserRightsToDepartments { get; set; }
-        public DbSet<UserRightsToWarehouses> UserRightsToWarehouses { get; set; }
-        public DbSet<INIFILE> INIFILEs { get; set; }
         public DbSet<ZZ> ZZs { get; set; }
         public DbSet<KH> KHs { get; set; }
         public DbSet<SM> SMs { get; set; }
@@ -112,8 +102,6 @@ namespace Lorvomex.MF.Reports.Data.DbContext
             modelBuilder.Entity<ProductionPanelSettings>().HasKey(x => x.Name);
             modelBuilder.Entity<ProductionSysSettings>().HasKey(x => x.Key);
             modelBuilder.Entity<UserRightsToDepartments>().HasKey(x => new { x.UserId, x.DepartmentId });
-            modelBuilder.Entity<UserRightsToWarehouses>().HasKey(x => new { x.UserId, x.InventoryId });
-            modelBuilder.Entity<INIFILE>().HasKey(x => new { x.File, x.Section, x.Key });
 
             // A site is keyed by its ERP warehouse id (ExtSiteID), which is also the KH row's id and
             // the SM rows' magazyn; the ExtSiteID property itself stays unmapped.

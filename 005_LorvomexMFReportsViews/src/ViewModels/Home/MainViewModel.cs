@@ -70,8 +70,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Home
             {
                 _machineCenterRepository.MachineCenters = _machineCenterRepository.GetMachineCenters();
                 var machinesWithoutMachineCenter = _machineCenterRepository.GetMachinesWithoutMachineCenter();
-                // Concat adds to the current merged collection rather than replacing it, so every
-                // load appends the machines without a machine center again and entries repeat.
+                // Setting MachineCenters has just rebuilt the merged collection from the centers;
+                // Concat adds the machines without a machine center to it.
                 _machineCenterRepository.MergedMachinesCollection = new ObservableCollection<MergedMachines>(
                     _machineCenterRepository.MergedMachinesCollection.Concat(machinesWithoutMachineCenter));
             }

@@ -24,7 +24,8 @@ namespace Lorvomex.MF.Reports.Repository.ObsoleteRepository
             var server = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["SqlServer"].ConnectionString);
             var names = new List<string>();
             using (var connection = new SqlConnection(server.ConnectionString))
-            using (var command = new SqlCommand("select name from sys.databases where database_id > 4 and state = 0 and HAS_DBACCESS(name) = 1 order by name", connection))
+            using (var command = new SqlCommand("select name from sys.databases where database_id > 4 and state = 0 and HAS_DBACCESS(name) = 1" +
+                " and OBJECT_ID(QUOTENAME(name) + N'.MF.ProductionOrder') is not null order by name", connection))
             {
                 connection.Open();
                 using (var reader = command.ExecuteReader())
@@ -37,16 +38,10 @@ namespace Lorvomex.MF.Reports.Repository.ObsoleteRepository
             {
                 var builder = new SqlConnectionStringBuilder(server.ConnectionString) { InitialCatalog = name };
                 var connection = new SqlConnection(builder.ConnectionString);
-                if (IsCompanyDatabase(connection))
-                    result.Add(new Database { Name = name, Nip = GetNip(connection), DbConnection = connection });
+                result.Add(new Database { Name = name, Nip = GetNip(connection), DbConnection = connection });
             }
 
             return result;
-        }
-
-        private static bool IsCompanyDatabase(SqlConnection connection)
-        {
-            return Scalar(connection, "select OBJECT_ID(N'MF.ProductionOrder')") != null;
         }
 
         /// <summary>
@@ -55,26 +50,17 @@ namespace Lorvomex.MF.Reports.Repository.ObsoleteRepository
         /// </summary>
         private static string GetNip(SqlConnection connection)
         {
-            try
+            using (var command = new SqlCommand("select top 1 Info from MF.INIFILE where [Key] = @key", connection))
             {
-                return Scalar(connection, "select top 1 Info from MF.INIFILE where [Key] = @key", new SqlParameter("@key", "NIP")) as string;
-            }
-            catch (SqlException)
-            {
-                return null;
-            }
-        }
-
-        private static object Scalar(SqlConnection connection, string sql, params SqlParameter[] parameters)
-        {
-            using (var command = new SqlCommand(sql, connection))
-            {
-                command.Parameters.AddRange(parameters);
-                connection.Open();
+                command.Parameters.AddWithValue("@key", "NIP");
                 try
                 {
-                    var value = command.ExecuteScalar();
-                    return value is System.DBNull ? null : value;
+                    connection.Open();
+                    return command.ExecuteScalar() as string;
+                }
+                catch (SqlException)
+                {
+                    return null;
                 }
                 finally
                 {

@@ -47,7 +47,9 @@ namespace Lorvomex.MF.Reports.Common.PaginationBase
 
         public void View_Filter(object sender, FilterEventArgs e)
         {
-            var index = (ViewList?.Source as IEnumerable)?.Cast<object>().ToList().IndexOf(e.Item) ?? -1;
+            // A list is searched as it is; another sequence is copied first.
+            var source = ViewList?.Source as IList ?? (ViewList?.Source as IEnumerable)?.Cast<object>().ToList();
+            var index = source?.IndexOf(e.Item) ?? -1;
             e.Accepted = index >= (CurrentPage - 1) * ItemPerPage && index < CurrentPage * ItemPerPage;
         }
     }

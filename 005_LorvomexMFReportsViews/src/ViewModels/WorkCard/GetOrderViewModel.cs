@@ -51,6 +51,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
         private void ShowWorkCard()
         {
             GetOrderByText(OrderText);
+            OpenWorkCard();
+        }
+
+        private void OpenWorkCard()
+        {
             if (OrderRepository.SelectedOrder == null) return;
             var status = _orderService.CheckOrderStatus(OrderRepository.SelectedOrder.ID);
             if (!status.Item1)
@@ -68,7 +73,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
             await SelectOrdersFromList();
             if (OrderRepository.SelectedOrder == null) return;
             _navigationService.ReturnCommand.Execute(null);
-            ShowWorkCard();
+            OpenWorkCard();
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Windows;
+using System.Windows.Markup;
 using AutoMapper;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
@@ -43,6 +45,9 @@ namespace Lorvomex.MF.Reports.Views
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // Bound numbers convert with the current culture (a decimal comma on the panel), not en-US.
+            FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement),
+                new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
             Ioc.Default.ConfigureServices(CreateServices());
 
             MainWindow = new ShellView();

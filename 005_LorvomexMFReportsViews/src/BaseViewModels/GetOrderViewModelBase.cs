@@ -9,6 +9,7 @@ using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.ILocator;
 using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Interface.IServices;
+using Lorvomex.MF.Reports.Interface.IViewModel;
 using Lorvomex.MF.Reports.Models;
 using Lorvomex.MF.Reports.Models.Order;
 using Sage.PL.Reports.Keyboard.Interfaces;
@@ -30,6 +31,7 @@ namespace Lorvomex.MF.Reports.Views.BaseViewModels
         private readonly INumericKeyboardServices _numericKeyboardServices;
         private readonly IUserRepository _userRepository;
         private string _orderText;
+        private ICommand _shellScanCommand;
 
         protected GetOrderViewModelBase(ICleanerService cleanerService, IOrderService orderService, INavigationService navigationService,
             IReportServices reportServices, INumericKeyboardServices numericKeyboardServices, IKeyboardServices keyboardServices,
@@ -90,6 +92,16 @@ namespace Lorvomex.MF.Reports.Views.BaseViewModels
             _numericKeyboardServices.Close();
             OrderText = OrderRepository.SelectedOrder?.DocNumber ?? string.Empty;
             OnPropertyChanged(nameof(LastOrderNumber));
+            // A scanned order number finds the order as a typed one does, until Unloaded gives the
+            // shell's scanner back.
+            var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
+            _shellScanCommand = shell.CodeScannedCommand;
+            shell.CodeScannedCommand = new RelayCommand<object>(code => GetOrderByText(code as string));
+        }
+
+        protected void Unloaded()
+        {
+            Ioc.Default.GetRequiredService<IShellViewModel>().CodeScannedCommand = _shellScanCommand;
         }
 
         /// <summary>

@@ -18,7 +18,8 @@ namespace Lorvomex.MF.Reports.Core.Services
     /// <summary>
     /// Switches the screen the shell shows and keeps the way back: each switch puts the screen left
     /// on the history, the way back takes the last one off it, and switching to a screen already on
-    /// it goes back to it. A new screen starts with the plain way back until it sets its own.
+    /// it goes back to it; the home and login screens empty it. A new screen starts with the plain
+    /// way back until it sets its own.
     /// </summary>
     public class NavigationService : ObservableObject, INavigationService
     {
@@ -56,7 +57,10 @@ namespace Lorvomex.MF.Reports.Core.Services
             {
                 if (value == null || value == _selectedView) return;
                 var index = _history.IndexOf(value);
-                if (index >= 0)
+                // The home screen reached by login and the login screen start a new way back.
+                if (value == _views.Main || value == Application.Current.Resources["LoginView"])
+                    _history.Clear();
+                else if (index >= 0)
                     _history.RemoveRange(index, _history.Count - index);
                 else if (_selectedView != null)
                     _history.Add(_selectedView);

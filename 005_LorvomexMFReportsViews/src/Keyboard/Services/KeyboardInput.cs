@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
+using System.Windows.Media;
+using Lorvomex.MF.Reports.Views.Views;
 using WpfKeyboard = System.Windows.Input.Keyboard;
 
 namespace Sage.PL.Reports.Keyboard.Services
@@ -17,25 +19,11 @@ namespace Sage.PL.Reports.Keyboard.Services
         private const int GWL_EXSTYLE = -20;
         private const int WS_EX_NOACTIVATE = 0x08000000;
 
-        private static Control _lastFocused;
-
         [DllImport("user32.dll")]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
 
         [DllImport("user32.dll")]
         private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
-
-        static KeyboardInput()
-        {
-            KeyboardFocusChangedEventHandler remember = (s, e) => _lastFocused = (Control)s;
-            EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotKeyboardFocusEvent, remember);
-            EventManager.RegisterClassHandler(typeof(PasswordBox), UIElement.GotKeyboardFocusEvent, remember);
-        }
-
-        /// <summary>Starts remembering the last focused text box (runs the static constructor).</summary>
-        public static void TrackFocus()
-        {
-        }
 
         /// <summary>A text box or password box, or null for anything else.</summary>
         public static Control AsTarget(object target) => target is TextBox || target is PasswordBox ? (Control)target : null;
@@ -49,15 +37,33 @@ namespace Sage.PL.Reports.Keyboard.Services
                 dispatcher.Invoke(action);
         }
 
-        /// <summary>The given box while it is loaded, else the focused box, else the last focused one.</summary>
+        /// <summary>
+        /// The given box while it is on the screen (none once it has left); with none given, the
+        /// focused box, never the shell's hidden scanner box.
+        /// </summary>
         public static Control Resolve(Control target)
         {
-            if (target != null && target.IsLoaded)
-                return target;
+            if (target != null)
+                return target.IsLoaded ? target : null;
             var focused = AsTarget(WpfKeyboard.FocusedElement);
-            if (focused != null)
-                return focused;
-            return _lastFocused != null && _lastFocused.IsLoaded ? _lastFocused : null;
+            return focused == (Application.Current?.MainWindow as ShellView)?.FocusableElement ? null : focused;
+        }
+
+        /// <summary>The visible text box of the shell's screen that shows this item, or null.</summary>
+        public static Control BoxShowing(object item) => item == null ? null : BoxShowing(Application.Current?.MainWindow, item);
+
+        private static Control BoxShowing(DependencyObject parent, object item)
+        {
+            for (int i = 0; parent != null && i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is TextBox box && box.IsVisible && box.DataContext == item)
+                    return box;
+                var found = BoxShowing(child, item);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         /// <summary>Inserts the text at the caret, replacing the selection.</summary>

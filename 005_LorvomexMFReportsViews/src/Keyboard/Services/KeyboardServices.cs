@@ -23,7 +23,6 @@ namespace Sage.PL.Reports.Keyboard.Services
 
         public KeyboardServices()
         {
-            KeyboardInput.TrackFocus();
             OpenKeyboardCommand = new RelayCommand<object>(x =>
             {
                 SetTarget(x);

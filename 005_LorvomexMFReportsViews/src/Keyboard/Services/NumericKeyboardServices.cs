@@ -9,7 +9,7 @@ namespace Sage.PL.Reports.Keyboard.Services
 {
     /// <summary>
     /// On-screen numeric keypad (0-9, comma, backspace, Enter that closes it), typing into the text
-    /// box passed to Show or, for anything else passed, into the focused one.
+    /// box passed to Show, the box showing the line passed or, for null, into the focused one.
     /// </summary>
     public class NumericKeyboardServices : INumericKeyboardServices
     {
@@ -18,7 +18,6 @@ namespace Sage.PL.Reports.Keyboard.Services
 
         public NumericKeyboardServices()
         {
-            KeyboardInput.TrackFocus();
             ShowNumericKeyboardCommand = new RelayCommand<object>(Show);
             CloseNumericKeyboardCommand = new RelayCommand(Close);
         }
@@ -33,7 +32,8 @@ namespace Sage.PL.Reports.Keyboard.Services
         {
             KeyboardInput.OnUi(() =>
             {
-                _target = KeyboardInput.AsTarget(target);
+                // A selected line moves the keypad to the quantity box on its card.
+                _target = KeyboardInput.AsTarget(target) ?? KeyboardInput.BoxShowing(target);
                 if (_window != null)
                     return;
                 var rows = new StackPanel { Margin = new Thickness(4) };

@@ -47,6 +47,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
 
         public ICommand LoadedCommand { get; set; }
         public ICommand UnloadedCommand { get; set; }
+        public IKeyboardServices KeyboardServices => _keyboardServices;
         public ICommand ShowDocumentationCommand { get; set; }
         public ICommand ToggleCommand { get; set; }
 
@@ -101,7 +102,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
 
         private void Unloaded()
         {
-
+            base.Unloaded();
         }
 
         private void ShowDocumentation()

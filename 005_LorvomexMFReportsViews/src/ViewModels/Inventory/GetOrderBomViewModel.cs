@@ -93,7 +93,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         }
         private void Unloaded() 
         {            
-
+            base.Unloaded();
         }
         private void GoToLastOrder()
         {

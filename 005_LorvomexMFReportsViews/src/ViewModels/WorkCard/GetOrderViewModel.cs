@@ -33,6 +33,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
             _dialogService = dialogService;
             KeyboardServices = keyboardServices;
             LoadedCommand = new RelayCommand(Loaded);
+            UnloadedCommand = new RelayCommand(Unloaded);
             EnterPressedCommand = new RelayCommand(ShowWorkCard);
             GoToLastOrderCommand = new RelayCommand(() =>
             {
@@ -44,6 +45,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
 
         public IKeyboardServices KeyboardServices { get; }
         public ICommand LoadedCommand { get; }
+        public ICommand UnloadedCommand { get; }
         public ICommand EnterPressedCommand { get; }
         public ICommand GoToLastOrderCommand { get; }
         public ICommand SelectOrdersCommand { get; }

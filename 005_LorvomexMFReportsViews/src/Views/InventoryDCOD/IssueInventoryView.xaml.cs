@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -24,6 +25,19 @@ namespace Lorvomex.MF.Reports.Views.Views.InventoryDCOD
             this.DataContext = _viewModel;
 
             InitializeComponent();
+            // While the screen is shown, a key anywhere in the shell reaches the search first.
+            Loaded += (s, e) => Application.Current.MainWindow.PreviewKeyDown += Shell_OnPreviewKeyDown;
+            Unloaded += (s, e) => Application.Current.MainWindow.PreviewKeyDown -= Shell_OnPreviewKeyDown;
+        }
+
+        /// <summary>
+        /// In scanner mode the search box takes the keys, so a scan after a tap (which focuses the
+        /// tapped button) or after the scanner dialog still reaches it and is not an Enter on a button.
+        /// </summary>
+        private void Shell_OnPreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (_viewModel.ScannerMode && !TB_TextSearch.IsKeyboardFocused)
+                TB_TextSearch.Focus();
         }
 
         private void TB_TextSearch_OnKeyDown(object sender, KeyEventArgs e)

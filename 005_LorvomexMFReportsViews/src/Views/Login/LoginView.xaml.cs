@@ -37,12 +37,12 @@ namespace Lorvomex.MF.Reports.Views.Views.Login
             _viewModel.EnterDownCommand.Execute(e);
         }
 
-        private void DatabaseComboBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void DatabaseListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             _viewModel.DatabaseChangedCommand.Execute(null);
         }
 
-        private void UserComboBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void UserListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             _viewModel.UserSelectionChangedCommand.Execute(null);
         }

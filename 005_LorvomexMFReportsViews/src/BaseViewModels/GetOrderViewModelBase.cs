@@ -131,7 +131,11 @@ namespace Lorvomex.MF.Reports.Views.BaseViewModels
             if (order == null) return;
             if (!_userRepository.IsSelectedErpUserPermittedToOrderType(order.OrderType))
             {
+                OrderRepository.SelectedOrder = null;
                 Ioc.Default.GetRequiredService<IDialogService>().ShowMessage(LanguageManager.CommonManager.NoDepartmentPermissionToOrder);
+                // A pick refused here goes back from the list, which answers no more taps once picked.
+                if (_navigationService.SelectedView == Ioc.Default.GetRequiredService<IViewsLocator>().SelectionView)
+                    _navigationService.ReturnCommand.Execute(null);
                 return;
             }
 

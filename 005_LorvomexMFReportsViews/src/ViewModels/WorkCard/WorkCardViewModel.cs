@@ -63,6 +63,7 @@ public class WorkCardViewModel : ObservableObject
         ClearMachineCommand = new RelayCommand(() =>
         {
             MachineCenterRepository.SelectedMergedMachines = null;
+            OnPropertyChanged("SelectedMachineText");
         });
         ShowCommentsCommand = new RelayCommand(ShowComments);
         GoToOperationHistoryCommand = new RelayCommand(GoToOperationHistory);
@@ -519,6 +520,7 @@ public class WorkCardViewModel : ObservableObject
         
             _commentsMessage = GetComments(out var hasComments);
             HasComments = hasComments;
+            OnPropertyChanged("SelectedMachineText");
         }
     }
 

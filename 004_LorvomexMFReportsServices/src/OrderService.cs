@@ -134,7 +134,7 @@ namespace Lorvomex.MF.Reports.Services
             => Executor.ExecuteMethod(
                 () =>
                 {
-                    if (!_userRepository.IsPermitted(p => p.ChangeOrderDueDate))
+                    if (!_userRepository.IsPermitted(p => p.ChangeOrderDueDate, true))
                         return false;
 
                     return UpdateOrder(orderId, order => order.DueDate = dueDate);
@@ -247,8 +247,7 @@ namespace Lorvomex.MF.Reports.Services
                 orderId);
 
         /// <summary>
-        /// Changes the order row and raises its lock counter, as the ERP's own saves do; false
-        /// when there is no such order.
+        /// Changes the order row; false when there is no such order.
         /// </summary>
         private static bool UpdateOrder(int orderId, Action<Entities.ProductionOrder> change)
         {
@@ -258,7 +257,6 @@ namespace Lorvomex.MF.Reports.Services
                 if (order == null) return false;
 
                 change(order);
-                order.OptimisticLockField = (order.OptimisticLockField ?? 0) + 1;
                 context.SaveChanges();
                 return true;
             }

@@ -56,7 +56,7 @@ namespace Lorvomex.MF.Reports.Services
         /// <summary>
         /// Continues the worker's open start of the operation on the machine, or starts the
         /// worker's planned job there that is neither completed nor cancelled (one without a
-        /// machine gets this one), or a new planned job; a started order goes into production.
+        /// machine gets this one), or a new planned job.
         /// </summary>
         public StartedJob TryStartOperation()
             => Executor.ExecuteMethod(
@@ -115,13 +115,6 @@ namespace Lorvomex.MF.Reports.Services
 
                         var startedJob = new ProductionOrderStartedJob { DateStart = now, PlannedJob = plannedJob, MachineID = machineId };
                         context.ProductionOrderStartedJobs.Add(startedJob);
-
-                        var order = context.ProductionOrders.FirstOrDefault(x => x.Id == operation.OrderId);
-                        if (order != null && (order.OrderStatus ?? (int)OrderStatus.Started) == (int)OrderStatus.Started)
-                        {
-                            order.OrderStatus = (int)OrderStatus.InProduction;
-                            order.OptimisticLockField = (order.OptimisticLockField ?? 0) + 1;
-                        }
 
                         context.SaveChanges();
                         return JobService.GetStartedJob(context, _mapper, startedJob.Id);
@@ -192,7 +185,6 @@ namespace Lorvomex.MF.Reports.Services
                         {
                             orderOperation.QTYProduced = (orderOperation.QTYProduced ?? 0) + goodQuantity;
                             orderOperation.QTYRejected = (orderOperation.QTYRejected ?? 0) + scrapQuantity;
-                            orderOperation.OptimisticLockField = (orderOperation.OptimisticLockField ?? 0) + 1;
                         }
 
                         context.SaveChanges();

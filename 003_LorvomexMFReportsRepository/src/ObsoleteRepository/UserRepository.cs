@@ -41,7 +41,7 @@ namespace Lorvomex.MF.Reports.Repository.ObsoleteRepository
             }
         }
 
-        public bool IsPermitted<T>(Func<WorkerPermissions, T> selector, bool showMessage = true)
+        public bool IsPermitted<T>(Func<WorkerPermissions, T> selector, bool showMessage = false)
         {
             var permissions = SelectedUser == null ? null : GetPermissions(SelectedUser.ID);
             var permitted = permissions != null && selector(permissions) is true;

@@ -1,13 +1,16 @@
 namespace Lorvomex.MF.Reports.Models.Operation
 {
     using System;
+    using CommunityToolkit.Mvvm.ComponentModel;
 
     /// <summary>
     /// A reported job of an order operation (MF.ProductionOrderJob) with its good and scrap
     /// quantities; the order history lists these.
     /// </summary>
-    public class FinishedJob
+    public class FinishedJob : ObservableObject
     {
+        private string _comments;
+
         public int Id { get; set; }
         public int? OrderID { get; set; }
         public int? OperationID { get; set; }
@@ -27,7 +30,7 @@ namespace Lorvomex.MF.Reports.Models.Operation
         /// <summary>
         /// The notes added to the job, each followed by a line break.
         /// </summary>
-        public string Comments { get; set; }
+        public string Comments { get => _comments; set => SetProperty(ref _comments, value); }
 
         /// <summary>
         /// The note last typed on the keyboard for this job in this session; not stored apart.

@@ -17,7 +17,7 @@ namespace Lorvomex.MF.Reports.Interface.IObsoleteRepository
         /// Whether the selected worker's permission row grants what the selector reads (false
         /// without a worker or a row); a refusal is shown to the worker when showMessage is set.
         /// </summary>
-        bool IsPermitted<T>(Func<WorkerPermissions, T> selector, bool showMessage = true);
+        bool IsPermitted<T>(Func<WorkerPermissions, T> selector, bool showMessage = false);
 
         /// <summary>
         /// Whether the worker's ERP user has rights to the department of the order type; an order

@@ -43,6 +43,7 @@ namespace Lorvomex.MF.Reports.Common.Language
         public string NoWasteFound => "Nie znaleziono odpadów.";
         public string NoWasteWasSelectedForAcceptance => "Nie wybrano odpadu do przyjęcia.";
         public string Operation => "Operacja";
+        public string OperationDate => "Data operacji";
         public string OperationStartedByOtherUserStatus => "Status: Rozpoczęta przez innego użytkownika";
         public string Order => "Zlecenie";
         public string OrderInAutomaticMode => "Zlecenie jest w trybie automatycznego pobierania materiałów.";

@@ -257,7 +257,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                                     _machineCenterRepository.SelectedMergedMachines =
                                         _machineCenterRepository.MergedMachinesCollection.FirstOrDefault(
                                             xx => xx.Machine.ID == jobFromDB.MachineID &&
-                                                  xx.MachineCenter.ID == machine.MachineCenterId);
+                                                  xx.MachineCenter?.ID == machine.MachineCenterId);
                                 }
                                 else
                                 {

@@ -337,7 +337,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 }
             }
 
-            // Reached after an exception or a status other than NotStarted and Started, and then
+            // Reached after an exception or a status other than Planned and Started, and then
             // the list is reloaded.
             RefreshView().ConfigureAwait(false);
         }
@@ -423,9 +423,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             ButtonDescription buttonDescription = new ButtonDescription();
             buttonDescription.CommandParameter = plannedJob;
 
-            // NotStarted and Started both open the operation view; only Working finishes directly
-            // from the list. Complete and any other status get no command, and Complete also hides
-            // the button.
+            // Planned and Started both open the operation view; only Stopped finishes directly
+            // from the list. Completed and any other status get no command, and Completed also
+            // hides the button.
             switch (plannedJob.JobStatus)
             {
                 case JobStatus.Planned:

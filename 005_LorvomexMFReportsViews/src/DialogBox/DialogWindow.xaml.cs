@@ -20,7 +20,11 @@ namespace Sage.PL.Reports.DialogBox.Views
             dialogParams ??= new DialogParams();
             _buttons = dialogParams.DialogButtons;
             Result = _buttons == DialogButtons.YesNo ? DialogBoxResult.No : DialogBoxResult.Cancel;
-            RootGrid.Margin = dialogParams.WindowMargin;
+            // WindowMargin is room kept free between the window and the screen's edges (the keypad
+            // opens at the bottom right); the content keeps its size and the window stays on the
+            // screen.
+            if (dialogParams.WindowMargin != default(Thickness))
+                Loaded += (s, e) => PlaceWithin(dialogParams.WindowMargin);
 
             if (withInput)
             {
@@ -78,6 +82,13 @@ namespace Sage.PL.Reports.DialogBox.Views
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             CloseWith(DialogBoxResult.Cancel);
+        }
+
+        private void PlaceWithin(Thickness margin)
+        {
+            var area = SystemParameters.WorkArea;
+            Left = Math.Max(area.Left, Math.Min(area.Right - ActualWidth, area.Left + margin.Left + (area.Width - margin.Left - margin.Right - ActualWidth) / 2));
+            Top = Math.Max(area.Top, Math.Min(area.Bottom - ActualHeight, area.Top + margin.Top + (area.Height - margin.Top - margin.Bottom - ActualHeight) / 2));
         }
 
         private void CloseWith(DialogBoxResult result)

@@ -3,15 +3,20 @@ namespace Lorvomex.MF.Reports.Models.Order
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using CommunityToolkit.Mvvm.ComponentModel;
     using Lorvomex.MF.Reports.Models.AdditionalField;
     using Lorvomex.MF.Reports.Models.Operation;
     using Lorvomex.MF.Reports.Models.Site;
 
     /// <summary>
-    /// A production order with what the screens and documents read of it.
+    /// A production order with what the screens and documents read of it; the receipt screen
+    /// shows the warehouse and the received quantity, which are set after the order is shown.
     /// </summary>
-    public class Order
+    public class Order : ObservableObject
     {
+        private Site _selectedSite;
+        private decimal? _qtyProduced;
+
         public int ID { get; set; }
         public string DocNumber { get; set; }
         public OrderStatus OrderStatus { get; set; }
@@ -22,7 +27,7 @@ namespace Lorvomex.MF.Reports.Models.Order
         /// <summary>
         /// The warehouse the product is received into; the order's destination warehouse at first.
         /// </summary>
-        public Site SelectedSite { get; set; }
+        public Site SelectedSite { get => _selectedSite; set => SetProperty(ref _selectedSite, value); }
         public MaterialFlushMethod MaterialFlushMethod { get; set; }
         public decimal? QTYPlanned { get; set; }
         public string ItemUoM { get; set; }
@@ -43,7 +48,7 @@ namespace Lorvomex.MF.Reports.Models.Order
         /// <summary>
         /// Received quantity of the product (confirmed receipt documents); set by SetQtyProduced.
         /// </summary>
-        public decimal? QtyProduced { get; set; }
+        public decimal? QtyProduced { get => _qtyProduced; set => SetProperty(ref _qtyProduced, value); }
 
         /// <summary>
         /// Finished jobs of the order, filled when the history screen opens.

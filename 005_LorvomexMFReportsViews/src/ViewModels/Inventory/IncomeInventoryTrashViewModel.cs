@@ -210,10 +210,11 @@ public class IncomeInventoryTrashViewModel : ObservableObject
             AfterCreateDocument?.Invoke(LastDocumentInfo);
         }
 
-        // The produced quantity and accepted total are refreshed whether the document succeeded or
-        // not, so the screen reflects what the service actually recorded.
+        // The produced quantity, accepted total and the list's lines are refreshed whether the
+        // document succeeded or not, so the screen reflects what the service actually recorded.
         _orderService.SetQtyProduced(OrderRepository.SelectedOrder);
         GetSelectedTrashDetails();
+        LoadTrashes();
 
         IncomeQuantitySelected = string.Empty;
     }
@@ -300,10 +301,10 @@ public class IncomeInventoryTrashViewModel : ObservableObject
             SelectedTrash = Trashes.First();
             GetSelectedTrashDetails();
         }
-        else
+        if (Trashes != null)
         {
-            // With several items, each line's accepted total is filled in for the selection list
-            // by summing the order's trash documents whose TrashLine matches the item Id. A null
+            // Each line's accepted total is filled in for the list and the selection list by
+            // summing the order's trash documents whose TrashLine matches the item Id. A null
             // QTY counts as zero.
             var trashDocs = _bomService.GetTrashDocuments(OrderRepository.SelectedOrder.ID);
             if (trashDocs != null && trashDocs.Count > 0)

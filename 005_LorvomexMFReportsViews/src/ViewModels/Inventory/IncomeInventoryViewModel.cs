@@ -167,6 +167,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     return;
                 }
 
+                // The order's own warehouse with its code and description, and the quantity
+                // received so far.
+                OrderRepository.SelectedOrder.SelectedSite = _inventoryService.GetSiteById(OrderRepository.SelectedOrder.DestSiteID) ?? OrderRepository.SelectedOrder.SelectedSite;
+                _orderService.SetQtyProduced(OrderRepository.SelectedOrder);
+
                 // Wybrano magazyn, użytkownik ma uprawnienia do zmiany magazynu na przyjęciu i inwentaryzacja jest ważna - magazyn zostaje przypisany do zlecenia.
                 if (_selectedSite != null && _userRepository.IsPermitted(c => c.IncomeInventoryChange, true) && _inventoryService.IsInventoryValid(_selectedSite.Id))
                 {

@@ -93,7 +93,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         }
         private void Unloaded() 
         {            
-
+            // The finish button leaves with this screen (Return, Home, the order list); a button
+            // the next screen has already put on the top bar stays.
+            var shellViewModel = Ioc.Default.GetService<IShellViewModel>();
+            if (shellViewModel.ExtraButtonOnTopBar?.Command == FinishOrderCommand)
+                shellViewModel.ExtraButtonOnTopBar = null;
         }
         private void GoToLastOrder()
         {

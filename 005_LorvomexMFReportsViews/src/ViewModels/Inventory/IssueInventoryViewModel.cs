@@ -666,7 +666,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
         /// <summary>
         /// Moves paging to the page of the item with the same Id. The page comes from the item's
-        /// index in SelectedOrder.BomItems, and -1 means no page was found.
+        /// index in the list as it is shown (ViewList, which pages it), and -1 means no page was
+        /// found.
         /// </summary>
         private void FindPageForBomItem(object arg)
         {
@@ -677,7 +678,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     BomItem bomItem = OrderRepository.SelectedOrder.BomItems.FirstOrDefault(x => x.Id == item.Id);
                     if (bomItem == null)
                         return;
-                    int itemIndex = OrderRepository.SelectedOrder.BomItems.IndexOf(bomItem);
+                    int itemIndex = ViewList.View.SourceCollection.OfType<BomItem>().ToList().IndexOf(bomItem);
                     var page = FindItemPage(itemIndex);
                     if (page != -1)
                     {

@@ -150,8 +150,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             ClearSerachFiledCommand = new RelayCommand(ClearSerachFiled);
             ScannerTextChangedCommand = new RelayCommand<object>(ScannerTextChanged);
             ChangeStepCommand = new RelayCommand<object>(ChangeStep);
-            AddQtyCommand = new RelayCommand<object>(AddQty);
-            SubQtyCommand = new RelayCommand<object>(SubQty);
+            // +1/-1 go through QtyToRelease, so the box shows what the basket line got and the
+            // line never goes below 0.
+            AddQtyCommand = new RelayCommand(() => QtyToRelease += 1);
+            SubQtyCommand = new RelayCommand(() => QtyToRelease = Math.Max(0, QtyToRelease - 1));
         }
         #endregion
 
@@ -199,9 +201,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             InfoToDocument = null;
             ShoppingCart = null;
             TmpShoppingCart = null;
-            // QtyToRelease is set last because its setter needs Delivery, which is null by now, so
-            // this assignment does not change the cart.
-            QtyToRelease = 0;
+            // The field is reset, not QtyToRelease: the setter would change the cart (or, with
+            // Delivery null, ignore the reset), and the next dialog must start from 0.
+            _qtyToRelease = 0;
         }
         private void Close(object arg)
         {

@@ -94,6 +94,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         private void Unloaded() 
         {            
             base.Unloaded();
+            // The finish button leaves with this screen (Return, Home, the order list); a button
+            // the next screen has already put on the top bar stays.
+            var shellViewModel = Ioc.Default.GetService<IShellViewModel>();
+            if (shellViewModel.ExtraButtonOnTopBar?.Command == FinishOrderCommand)
+                shellViewModel.ExtraButtonOnTopBar = null;
         }
         private void GoToLastOrder()
         {

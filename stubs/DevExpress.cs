@@ -172,8 +172,20 @@ namespace DevExpress.Xpf.PdfViewer
 {
     using DevExpress.Pdf;
 
+    /// <summary>
+    /// A PDF viewer: DocumentSource holds the file's bytes; it draws and prints nothing.
+    /// </summary>
     public class PdfViewerControl : Control
     {
+        public static readonly System.Windows.DependencyProperty DocumentSourceProperty =
+            System.Windows.DependencyProperty.Register(nameof(DocumentSource), typeof(object), typeof(PdfViewerControl));
+
+        public object DocumentSource
+        {
+            get => GetValue(DocumentSourceProperty);
+            set => SetValue(DocumentSourceProperty, value);
+        }
+
         public void Print(PdfPrinterSettings settings)
         {
         }

@@ -41,6 +41,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
         private Visibility _richTextBoxVisibility = Visibility.Collapsed;
         private Visibility _imageVisibility = Visibility.Collapsed;
         private Visibility _spreadsheetVisibility = Visibility.Collapsed;
+        private Visibility _pdfVisibility = Visibility.Collapsed;
         public DocumentationView View;
 
         public DocumentationViewModel(IDocumentService documentService, IOrderRepository orderRepository, IUserRepository userRepository,
@@ -70,11 +71,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
             get => _selectedDocumentBase;
             set
             {
-                SetProperty(ref _selectedDocumentBase, value);
                 var extension = value?.Extension?.ToUpper();
                 RichTextBoxVisibility = Show(extension, ".TXT", ".INI", ".DOC", ".DOCX", ".RTF", ".XML");
                 ImageVisibility = Show(extension, ".BMP", ".JPG", ".PNG", ".GIF", ".TIF", ".TIFF");
                 SpreadsheetVisibility = Show(extension, ".XLS", ".XLSX", ".CSV");
+                PdfVisibility = Show(extension, ".PDF");
+                // Raised after the viewers' visibilities, so the viewer that loads the document sees its own.
+                SetProperty(ref _selectedDocumentBase, value);
             }
         }
 
@@ -82,14 +85,15 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
         public Visibility RichTextBoxVisibility { get => _richTextBoxVisibility; set => SetProperty(ref _richTextBoxVisibility, value); }
         public Visibility ImageVisibility { get => _imageVisibility; set => SetProperty(ref _imageVisibility, value); }
         public Visibility SpreadsheetVisibility { get => _spreadsheetVisibility; set => SetProperty(ref _spreadsheetVisibility, value); }
+        public Visibility PdfVisibility { get => _pdfVisibility; set => SetProperty(ref _pdfVisibility, value); }
 
         /// <summary>
         /// Makes the shell's print button run the command, when the worker may print attachments
-        /// (the selector, e.g. AttachmentPrinting) of this kind.
+        /// (the selector, e.g. AttachmentPrinting).
         /// </summary>
         public void SetPrintCommand<T>(ICommand command, Func<WorkerPermissions, T> selector)
         {
-            var allowed = _userRepository.IsPermitted(selector, false) && _userRepository.IsPermitted(KindPermission(), false);
+            var allowed = _userRepository.IsPermitted(selector, false);
             var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
             shell.PrintCommand = allowed ? command : null;
             shell.IsPrinterEnabled = allowed;
@@ -165,6 +169,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
             SelectedRepxItem = item as RepxItem;
             if (SelectedRepxItem != null)
                 SetPrintCommand(new RelayCommand(PrintRepx), x => x.ProductLabelPrinting);
+            // An attachment that no viewer shows has nothing to print; the viewers set their own command.
+            else if (new[] { RichTextBoxVisibility, ImageVisibility, SpreadsheetVisibility, PdfVisibility }.All(x => x != Visibility.Visible))
+            {
+                var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
+                shell.PrintCommand = null;
+                shell.IsPrinterEnabled = false;
+            }
         }
 
         /// <summary>
@@ -195,24 +206,6 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
                 case DialogResult.No:
                     printerSelected.Execute(new RepxPrinterOption(repx, defaultPrinter.PrinterName, true));
                     break;
-            }
-        }
-
-        /// <summary>
-        /// The permission to see and print attachments of the kind shown.
-        /// </summary>
-        private Func<WorkerPermissions, bool> KindPermission()
-        {
-            switch (_documentService.GetDocumentationForValue())
-            {
-                case GetDocumentationFor.Receipt:
-                    return x => x.AttachmentsTechnologyCard;
-                case GetDocumentationFor.Order:
-                    return x => x.AttachmentsOrder;
-                case GetDocumentationFor.OperationTemplate:
-                    return x => x.AttachmentsOperations;
-                default:
-                    return x => x.ProductLabelPrinting;
             }
         }
 

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Pdf;
 using DevExpress.Xpf.Bars;
+using DevExpress.Xpf.PdfViewer;
 using DevExpress.Xpf.RichEdit;
 using DevExpress.Xpf.Spreadsheet;
 using DevExpress.XtraPrinting;
@@ -405,6 +406,43 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
             }
             catch
             {
+            }
+        }
+
+        /// <summary>
+        /// When the PDF viewer loads, binds the print command to it; the flow matches the other
+        /// viewers, and No prints at once on the default printer.
+        /// </summary>
+        private void PdfViewerV_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is PdfViewerControl pdfViewer && DataContext is DocumentationViewModel documentationViewModel)
+            {
+                documentationViewModel.SetPrintCommand<bool>(new AsyncRelayCommand(async () =>
+                {
+                    switch (documentationViewModel.AskForPrinterSelection())
+                    {
+                        case DialogResult.Yes:
+                            var printer = new PrinterSettings();
+                            List<PdfPrinterOption> printers = new() { new PdfPrinterOption(pdfViewer, printer.PrinterName, printer.IsDefaultPrinter) };
+                            foreach (string installedPrinter in PrinterSettings.InstalledPrinters)
+                            {
+                                if (installedPrinter != printer.PrinterName)
+                                    printers.Add(new PdfPrinterOption(pdfViewer, installedPrinter, false));
+                            }
+
+                            var naviageteView = documentationViewModel.NavigationService.SelectedView;
+                            await documentationViewModel.NavigationService.ShowSelectionView<PdfPrinterOption>(new(c => naviageteView)
+                            {
+                                ItemSource = printers,
+                                SelectionButtonTemplate = Application.Current.FindResource("PrinterSelectionDataTemplate") as DataTemplate
+                            }, true, true);
+                            break;
+
+                        case DialogResult.No:
+                            pdfViewer.Print(new PdfPrinterSettings(new PrinterSettings()));
+                            break;
+                    }
+                }), x => x.AttachmentPrinting);
             }
         }
 

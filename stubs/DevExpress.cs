@@ -198,7 +198,8 @@ namespace DevExpress.Xpf.Spreadsheet
     using DevExpress.Xpf.RichEdit;
 
     /// <summary>
-    /// A spreadsheet viewer: setting DocumentSource (the file's bytes) loads it.
+    /// A spreadsheet viewer: setting DocumentSource (the file's bytes) only raises DocumentLoaded;
+    /// nothing is read or drawn.
     /// </summary>
     public class SpreadsheetControl : Control
     {
@@ -227,7 +228,7 @@ namespace DevExpress.Xpf.RichEdit
     using DevExpress.XtraRichEdit;
 
     /// <summary>
-    /// A text document viewer: LoadDocument reads the document and raises DocumentLoaded.
+    /// A text document viewer: LoadDocument only raises DocumentLoaded; the document is not read.
     /// </summary>
     public class RichEditControl : Control
     {

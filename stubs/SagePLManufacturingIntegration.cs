@@ -1,6 +1,7 @@
 // Stand-in for the ERP's integration library (Sage.PL.Manufacturing.Integration): the ERP is a host
-// this machine lacks. Every call answers with a Failure saying the integration is not installed, so
-// nothing is ever written to the ERP.
+// this machine lacks. Every call that writes answers with a Failure saying the integration is not
+// installed, so nothing is ever written to the ERP; GetContractorCodeFromSalesOrders answers an
+// empty contractor code.
 using System;
 using System.Collections.Generic;
 using Sage.PL.Manufacturing.Integration.Model;
@@ -60,7 +61,6 @@ namespace Sage.PL.Manufacturing.Integration.Utils
 {
     public class DocumentNumberInfo
     {
-        public string Number { get; set; }
     }
 }
 

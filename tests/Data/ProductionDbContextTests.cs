@@ -81,5 +81,27 @@ namespace Lorvomex.MF.Reports.Tests.Data
                 Assert.Contains("[magazyn]", sql);
             }
         }
+
+        [Fact]
+        public void DocumentationAttachments_TranslateToSqlOverTheMfTables_FilteredByTheirOwnersId()
+        {
+            int? receiptId = 1, orderId = 2, operationId = 3;
+            int orderOperationId = 4, receiptOperationId = 5;
+            using (var ctx = new ProductionDbContext())
+            {
+                AssertFiltered(ctx.ProductionReceiptAttachments.Where(x => x.ReceiptID == receiptId), "ProductionReceiptAttachments", "ReceiptID");
+                AssertFiltered(ctx.ProductionOrderAttachments.Where(x => x.OrderID == orderId), "ProductionOrderAttachments", "OrderID");
+                AssertFiltered(ctx.ProductionOperationAttachments.Where(x => x.OperationId == operationId), "ProductionOperationAttachments", "OperationId");
+                AssertFiltered(ctx.ProductionOrderOperationAttachments.Where(x => x.OrderOperationId == orderOperationId), "ProductionOrderOperationAttachments", "OrderOperationId");
+                AssertFiltered(ctx.ProductionReceiptOperationAttachments.Where(x => x.ReceiptOperationId == receiptOperationId), "ProductionReceiptOperationAttachments", "ReceiptOperationId");
+            }
+        }
+
+        private static void AssertFiltered(IQueryable query, string table, string column)
+        {
+            string sql = query.ToString();
+            Assert.Contains($"FROM [MF].[{table}] AS [Extent1]", sql);
+            Assert.Contains($"[Extent1].[{column}] = @p__linq__0", sql);
+        }
     }
 }

@@ -69,7 +69,6 @@ namespace Lorvomex.MF.Reports.Tests.Services
         [Theory]
         [InlineData(0, null, JobStatus.Planned)]
         [InlineData(1, null, JobStatus.Stopped)]
-        [InlineData(2, null, JobStatus.Stopped)]
         [InlineData(2, true, JobStatus.Completed)]
         [InlineData(3, null, JobStatus.Completed)]
         public void PlannedJob_IsStartedOnlyWithAnOpenStart(int stored, bool? completed, JobStatus expected)

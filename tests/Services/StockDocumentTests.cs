@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using Sage.PL.Manufacturing.Common;
 using Sage.PL.Manufacturing.Integration.Model;
 using Lorvomex.MF.Reports.Common.Language.MainManager;
 using Lorvomex.MF.Reports.Entities;
+using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Models;
 using Lorvomex.MF.Reports.Models.Attachment;
@@ -25,6 +27,12 @@ namespace Lorvomex.MF.Reports.Tests.Services
     {
         private static readonly string NotInstalled = GlobalIntegration.IntegrationService
             .CreateIssueDocument(null, new InventoryDocument(), 0, null, null, false, 0, null, 0).Message;
+
+        /// <summary>
+        /// A return opens a ProductionDbContext (reading nothing when nothing was issued), so EF
+        /// takes the offline configuration that ProductionDbContextTests sets, whichever runs first.
+        /// </summary>
+        static StockDocumentTests() => RuntimeHelpers.RunClassConstructor(typeof(Data.ProductionDbContextTests).TypeHandle);
 
         [Fact]
         public void Issue_RefusedByTheIntegration_GivesItsMessageAndRecordsNothing()
@@ -80,6 +88,44 @@ namespace Lorvomex.MF.Reports.Tests.Services
             Assert.Equal(0, documents.TypesAsked);
         }
 
+        [Fact]
+        public void Receipt_RefusedByTheIntegration_GivesItsMessageAndRecordsNothing()
+        {
+            var documents = new FakeDocumentService();
+
+            var result = NewService(documents).MakeInventoryDocument(new MakeInventoryDocumentParam(StockDocKind.INVENTORY_RECEIPT, 3));
+
+            Assert.False(result.Item1.IsSuccess);
+            Assert.Equal(NotInstalled, result.Item1.MessageToUser);
+            Assert.Equal(0, documents.Recorded);
+        }
+
+        [Fact]
+        public void Receipt_OfNothing_AndCorrection_OfNoDocument_AreRefusedBeforeTheIntegration()
+        {
+            var documents = new FakeDocumentService();
+            var service = NewService(documents);
+            var language = new LanguageManager().CommonManager;
+
+            Assert.Equal(language.TheAcceptableQuantityMustBeGreaterThanZero,
+                service.MakeInventoryDocument(new MakeInventoryDocumentParam(StockDocKind.INVENTORY_RECEIPT, 0)).Item1.MessageToUser);
+            Assert.Equal(language.TheDocumentToBeCorrectedHasNotBeenSelected,
+                service.MakeInventoryDocument(new MakeInventoryDocumentParam(StockDocKind.InventoryIncomeCorrection, 1, null)).Item1.MessageToUser);
+            Assert.Equal(0, documents.TypesAsked);
+        }
+
+        [Fact]
+        public void Return_OfMoreThanWasIssued_IsRefusedBeforeTheIntegration()
+        {
+            var documents = new FakeDocumentService();
+            var line = new BomItem { Id = 3, Product = new Product { ItemName = "Śruba" }, SelectedInventory = new InventoryState(), QtyToCorrection = 2 };
+
+            var result = NewService(documents, line).MakeInventoryDocument(new MakeInventoryDocumentParam(new[] { line }, StockDocKind.InventoryCorrect, null));
+
+            Assert.Equal($"{new LanguageManager().CommonManager.TheQuantityToReturnIsGreaterThanTheQuantityIssued} Śruba", result.Item1.MessageToUser);
+            Assert.Equal(0, documents.TypesAsked);
+        }
+
         [Theory]
         [InlineData(null, "szt", 1)]
         [InlineData(1, "opak", 12)]
@@ -103,11 +149,12 @@ namespace Lorvomex.MF.Reports.Tests.Services
                     ID = 7,
                     DocNumber = "ZP/7",
                     OrderType = new OrderType { ID = 1 },
+                    ProductView = new Product { HMID = 12, ItemCode = "W1", UoM = "szt" },
                     BomItems = new ObservableCollection<BomItem>(lines)
                 }
             };
             var users = new UserRepository(null, new LanguageManager()) { SelectedUser = new Models.User.User { Code = "P1" } };
-            return new BomService(orders, users, null, documents, new FakeInventoryService(), new FakeSettingsService(), new LanguageManager());
+            return new BomService(orders, users, new FakeProductsRepository(), documents, new FakeInventoryService(), new FakeSettingsService(), new LanguageManager());
         }
 
         private class FakeDocumentService : IDocumentService
@@ -147,6 +194,15 @@ namespace Lorvomex.MF.Reports.Tests.Services
             public int GetReceiptOperationId() => throw new NotSupportedException();
             public List<RepxItem> GetRepxDocuments() => throw new NotSupportedException();
             public void SetRepxDocuments(List<RepxItem> repxItems) => throw new NotSupportedException();
+        }
+
+        private class FakeProductsRepository : IProductsRepository
+        {
+            public decimal GetUnitItemPriceWGForRecipt(int orderId) => 0;
+
+            public IEnumerable<ProductionInventoryItem> GetProductsQueryable(Expression<Func<ProductionInventoryItem, bool>> predicate) => throw new NotSupportedException();
+            public string GetSelectedUoM(int? uoMSelected, Product product) => throw new NotSupportedException();
+            public decimal GetSelectedUoMConverter(int? uoMSelected, Product product) => throw new NotSupportedException();
         }
 
         private class FakeInventoryService : IInventoryService

@@ -156,9 +156,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
 
         private void Unloaded()
         {
-            var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
-            shell.PrintCommand = null;
-            shell.IsPrinterEnabled = false;
+            ClearPrintCommand();
             SelectedDocumentBase = null;
             SelectedRepxItem = null;
         }
@@ -171,11 +169,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
                 SetPrintCommand(new RelayCommand(PrintRepx), x => x.ProductLabelPrinting);
             // An attachment that no viewer shows has nothing to print; the viewers set their own command.
             else if (new[] { RichTextBoxVisibility, ImageVisibility, SpreadsheetVisibility, PdfVisibility }.All(x => x != Visibility.Visible))
-            {
-                var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
-                shell.PrintCommand = null;
-                shell.IsPrinterEnabled = false;
-            }
+                ClearPrintCommand();
+        }
+
+        private static void ClearPrintCommand()
+        {
+            var shell = Ioc.Default.GetRequiredService<IShellViewModel>();
+            shell.PrintCommand = null;
+            shell.IsPrinterEnabled = false;
         }
 
         /// <summary>

@@ -116,6 +116,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
 
         private void Loaded()
         {
+            // The screen starts from its first document; the previous one stays until now, so a
+            // viewer handed to the printer list still holds it when the chosen printer prints.
+            SelectedDocumentBase = null;
+            SelectedRepxItem = null;
             var kind = _documentService.GetDocumentationForValue();
             var order = _orderRepository.SelectedOrder;
             var operation = _orderRepository.SelectedOperation;
@@ -157,8 +161,6 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Documentation
         private void Unloaded()
         {
             ClearPrintCommand();
-            SelectedDocumentBase = null;
-            SelectedRepxItem = null;
         }
 
         private void SelectDocument(object item)

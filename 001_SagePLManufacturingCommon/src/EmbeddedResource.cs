@@ -57,9 +57,10 @@ namespace Sage.PL.Manufacturing.Common
        
         public static String GetString(Assembly assembly, String name)
         {
-            // GetStream returns null when no resource matches, so this call can throw
-            // NullReferenceException on ReadToEnd.
+            // GetStream returns null when no resource matches, and so does this call.
             StreamReader reader = GetStream(assembly, name);
+            if (reader == null)
+                return null;
           
             string text =  reader.ReadToEnd();
             reader.Close();

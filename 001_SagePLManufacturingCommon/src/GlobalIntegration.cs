@@ -159,9 +159,9 @@ namespace Sage.PL.Manufacturing.Common
 
         /// <summary>
         /// The first argument filters SalesOrderLineID and the second ProductionOrderID; isnull
-        /// makes an empty set sum to 0. Errors also return 0.
+        /// makes an empty set sum to 0. Errors return null.
         /// </summary>
-        public static decimal GetQtyReservationFromProduction(SqlConnection sqlConnection, int idZP, int orderId)
+        public static decimal? GetQtyReservationFromProduction(SqlConnection sqlConnection, int idZP, int orderId)
         {
             try
             {
@@ -183,7 +183,7 @@ namespace Sage.PL.Manufacturing.Common
                 }
             }
             catch { }
-            return 0;
+            return null;
         }
 
         /// <summary>
@@ -266,10 +266,10 @@ namespace Sage.PL.Manufacturing.Common
 
         /// <summary>
         /// The quantity is written as a quoted string with ',' changed to '.', so it parses
-        /// regardless of the current culture's decimal separator. Errors are swallowed, so failure
-        /// is silent.
+        /// regardless of the current culture's decimal separator. Returns false when the insert
+        /// fails.
         /// </summary>
-        public static void InsertInfoAboutResrvation(SqlConnection sqlConnection, int orderId, int zpId, decimal qty, int mzId)
+        public static bool InsertInfoAboutResrvation(SqlConnection sqlConnection, int orderId, int zpId, decimal qty, int mzId)
         {
             try
             {
@@ -279,14 +279,15 @@ namespace Sage.PL.Manufacturing.Common
                     string sql = string.Format(@"insert into mf.ProductionHistorySalesOrderReservation(ProductionOrderID,SalesOrderLineID,QtyReservation,InventoryDocumentId,OptimisticLockField)
                                                   values({0},{1},'{2}',{3},0)", orderId, zpId, qty.ToString().Replace(',','.'), mzId);
                     new SqlCommand(sql, conn).ExecuteNonQuery();
+                    return true;
                 }
             }
             catch { }
+            return false;
         }
 
         /// <summary>
-        /// The left joins can return nulls, and GetInt32 then throws; the catch stops reading and
-        /// returns only the rows gathered so far.
+        /// The left joins can return nulls, which are read as 0.
         /// </summary>
         public static List<ResrvationInfoFromProduction> GetInfoAboutResrvationFromProduction(SqlConnection sqlConnection,int idMz)
         {
@@ -299,7 +300,7 @@ namespace Sage.PL.Manufacturing.Common
                     string sql = string.Format(@"select rz.id as idrz,pw.iddw,oh.SalesOrderLineID,oh.QtyReservation,oh.InventoryDocumentId from mf.ProductionHistorySalesOrderReservation oh
                                                   left join hm.mz on mz.id=oh.InventoryDocumentId
                                                   left join hm.pw on pw.iddkmg=mz.super
-                                                  left join hm.rz on rz.idpozrz=oh.SalesOrderLineID
+                                                  left join hm.rz on rz.bazadokrz=45 and rz.bazapozrz = 30 and rz.idpozrz=oh.SalesOrderLineID
                                                   where InventoryDocumentId={0}",idMz);
                     using (SqlCommand sqlCommand = new SqlCommand(sql, conn))
                     {
@@ -308,8 +309,8 @@ namespace Sage.PL.Manufacturing.Common
                             while (rd.Read())
                             {
                                 ResrvationInfoFromProduction resrvationInfo = new ResrvationInfoFromProduction();
-                                resrvationInfo.IdRz = rd.GetInt32(0);
-                                resrvationInfo.IdDw = rd.GetInt32(1);
+                                resrvationInfo.IdRz = rd.IsDBNull(0) ? 0 : rd.GetInt32(0);
+                                resrvationInfo.IdDw = rd.IsDBNull(1) ? 0 : rd.GetInt32(1);
                                 resrvationInfo.IdZp = rd.GetInt32(2);
                                 // QtyReservation is read as decimal, so the column must be decimal
                                 // or numeric.
@@ -337,7 +338,7 @@ namespace Sage.PL.Manufacturing.Common
                 using (SqlConnection conn = new SqlConnection(SqlConnectionToConnectionString(sqlConnection)))
                 {
                     conn.Open();
-                    string sql = string.Format(@"select id,idpozrz,iloscrz from hm.RZ where idpozrz in (select SalesOrderLineID  from mf.ProductionHistorySalesOrderReservation where InventoryDocumentId={0})",idMz);
+                    string sql = string.Format(@"select id,idpozrz,iloscrz from hm.RZ where bazadokrz=45 and bazapozrz = 30 and idpozrz in (select SalesOrderLineID  from mf.ProductionHistorySalesOrderReservation where InventoryDocumentId={0})",idMz);
                     using (SqlCommand sqlCommand = new SqlCommand(sql, conn))
                     {
                         using (var rd = sqlCommand.ExecuteReader())
@@ -360,9 +361,9 @@ namespace Sage.PL.Manufacturing.Common
 
         /// <summary>
         /// Overwrites QtyReservation on every history row for this inventory document, whatever the
-        /// sales order line. The default qty of 0 clears them.
+        /// sales order line. The default qty of 0 clears them. Returns false when the update fails.
         /// </summary>
-        public static void UpdateHistoryAboutReservation(SqlConnection sqlConnection,int mzId, decimal qty = 0m)
+        public static bool UpdateHistoryAboutReservation(SqlConnection sqlConnection,int mzId, decimal qty = 0m)
         {
              try
              {
@@ -373,15 +374,18 @@ namespace Sage.PL.Manufacturing.Common
                                                   set QtyReservation='{0}'
                                                   where InventoryDocumentId={1}",qty.ToString().Replace(',','.'),mzId);
                     new SqlCommand(sql, conn).ExecuteNonQuery();
+                    return true;
                  }
              }
             catch { }
+            return false;
         }
 
         /// <summary>
-        /// Limits the update to one sales order line within the document.
+        /// Limits the update to one sales order line within the document. Returns false when the
+        /// update fails.
         /// </summary>
-        public static void UpdateHistoryAboutReservationWithIdRz(SqlConnection sqlConnection, int mzId, int zpId, decimal qty = 0m)
+        public static bool UpdateHistoryAboutReservationWithIdRz(SqlConnection sqlConnection, int mzId, int zpId, decimal qty = 0m)
         {
             try
             {
@@ -392,9 +396,11 @@ namespace Sage.PL.Manufacturing.Common
                                                   set QtyReservation='{0}'
                                                   where InventoryDocumentId={1} and SalesOrderLineID={2} ", qty.ToString().Replace(',', '.'), mzId, zpId);
                     new SqlCommand(sql, conn).ExecuteNonQuery();
+                    return true;
                 }
             }
             catch { }
+            return false;
         }
 
         //Połączenie dostarczone z połączenia, UsersConnectionString

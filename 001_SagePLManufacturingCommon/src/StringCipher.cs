@@ -69,9 +69,11 @@ namespace Sage.PL.Manufacturing.Common
 
                 byte[] PlainText = new byte[EncryptedData.Length];
 
-                // A single Read may return fewer bytes than the full plaintext; only
-                // DecryptedCount bytes are decoded.
-                int DecryptedCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+                // A single Read may return fewer bytes than the full plaintext, so it reads on
+                // until the stream ends.
+                int DecryptedCount = 0, ReadCount;
+                while ((ReadCount = cryptoStream.Read(PlainText, DecryptedCount, PlainText.Length - DecryptedCount)) > 0)
+                    DecryptedCount += ReadCount;
 
 
 

@@ -450,7 +450,7 @@ namespace Lorvomex.MF.Reports.Services
                             foreach (var x in planDemands)
                             {
                                 // Keeps only demands whose quantity reserved from production is
-                                // still below the required quantity.
+                                // still below the required quantity; a failed read (null) skips it.
                                 if (GlobalIntegration.GetQtyReservationFromProduction(
                                         new SqlConnection(DatabaseConnectionSupplier.SAConnectionString), x.SalesOrderLineID ?? -1, order.ID) < x.QTYRequired)
                                     planDemandsWithReservation.Add(x);
@@ -476,11 +476,10 @@ namespace Lorvomex.MF.Reports.Services
                             {
                                 var deliveries = GlobalIntegration.GetDelivery(new SqlConnection(DatabaseConnectionSupplier.SAConnectionString),
                                     resultInfo.StockDocumentId);
-                                // When there are demands to serve but the new document has no
-                                // deliveries, the method reports failure even though the receipt
-                                // document already exists.
-                                if (deliveries.Count==0)
-                                    return new Tuple<bool, int>(false,-1);
+                                // When the new document has no deliveries to reserve, the receipt
+                                // document already exists, so it is reported as created.
+                                if (deliveries == null || deliveries.Count==0)
+                                    return new Tuple<bool, int>(true, resultInfo.StockDocumentId);
 
                                 // The total quantity received is the budget spread over the
                                 // demands in order. For example, 10 received against shortfalls of
@@ -495,6 +494,8 @@ namespace Lorvomex.MF.Reports.Services
 
                                     var qtyWithReservation = GlobalIntegration.GetQtyReservationFromProduction(
                                         new SqlConnection(DatabaseConnectionSupplier.SAConnectionString), x.SalesOrderLineID ?? -1, order.ID);
+                                    if (qtyWithReservation == null)
+                                        continue;
                                     var reservation = new ReservationDocument();
                                     reservation.Date = DateTime.Now.Date;
                                     // The reservation date is today and it is due in 7 days.
@@ -547,15 +548,19 @@ namespace Lorvomex.MF.Reports.Services
                                             new SqlConnection(DatabaseConnectionSupplier.SAConnectionString),
                                             x.SalesOrderLineID ?? -1));
                                     // The reservation history row is written only when the
-                                    // reservation call succeeds. The delivery remainders and
-                                    // qtyToSet are still reduced when it fails.
+                                    // reservation call succeeds, and only then are the delivery
+                                    // remainders and qtyToSet reduced. When the history row cannot
+                                    // be written, no further demand is reserved.
                                     if (result2 is Success)
                                     {
-                                        GlobalIntegration.InsertInfoAboutResrvation(
+                                        if (!GlobalIntegration.InsertInfoAboutResrvation(
                                             new SqlConnection(DatabaseConnectionSupplier.SAConnectionString),
                                             _orderRepository.SelectedOrder.ID,
-                                            x.SalesOrderLineID ?? -1, (decimal)setValue, resultInfo.StockDocLineId);
+                                            x.SalesOrderLineID ?? -1, (decimal)setValue, resultInfo.StockDocLineId))
+                                            break;
                                     }
+                                    else
+                                        continue;
                                     // Takes the reserved quantities off the shared delivery list,
                                     // so the next demand does not reserve the same quantity twice.
                                     // Used-up deliveries are removed.
@@ -604,7 +609,8 @@ namespace Lorvomex.MF.Reports.Services
                 var getAllDeliveries =
                    GlobalIntegration.GetInfoAboutResrvationFromProduction(new SqlConnection(DatabaseConnectionSupplier.SAConnectionString), documentIncomeCorrection.IdPosDocumentCorrection);
                 // Each reservation recorded for the corrected line is updated with the quantity
-                // stored for it. After that the history entry for the line is set to 0.
+                // stored for it. After that the history entry for the line is set to 0; when that
+                // fails, no correction is created.
                 foreach (var x in getAllDeliveries)
                 {
                     var delivery = new ReservationDelivery()
@@ -614,8 +620,9 @@ namespace Lorvomex.MF.Reports.Services
                     };
                     GlobalIntegration.IntegrationService.UpdateReservation(x.IdRz, delivery);
                 }
-                GlobalIntegration.UpdateHistoryAboutReservation(new SqlConnection(DatabaseConnectionSupplier.SAConnectionString), documentIncomeCorrection.IdPosDocumentCorrection,
-                      0);
+                if (!GlobalIntegration.UpdateHistoryAboutReservation(new SqlConnection(DatabaseConnectionSupplier.SAConnectionString), documentIncomeCorrection.IdPosDocumentCorrection,
+                      0))
+                    return new Tuple<bool, int>(false, -1);
 
                 DocumentsResultsInfo.IncomeDocumentInfo resultInfo;
                 var sqlFindOrderType = $"select cast( IsNull((select  top 1 OrderTypeID from mf.ProductionOrder where id = {documentIncomeCorrection.OrderId}),-1) as int ) ";
@@ -1070,18 +1077,19 @@ namespace Lorvomex.MF.Reports.Services
 
                         }
 
-                        if (_orderRepository.SelectedOrder.OrderStatus == OrderStatus.Started)
+                        bool started = _orderRepository.SelectedOrder.OrderStatus == OrderStatus.Started;
+                        if (started)
                         {
                             // The database row and the cached selected order are both updated, so
-                            // they stay in step. The database change is saved only by the
-                            // SaveChanges below, while the cached status is already set when that
-                            // call fails.
+                            // they stay in step. The cached status is set only once the
+                            // SaveChanges below has saved the database change.
                             var itemToEdit = context.ProductionOrders.FirstOrDefault(d => d.Id == _orderRepository.SelectedOrder.ID);
                             itemToEdit.OrderStatus = (int)OrderStatus.InProduction;
-                            _orderRepository.SelectedOrder.OrderStatus = OrderStatus.InProduction;
                         }
 
                         context.SaveChanges();
+                        if (started)
+                            _orderRepository.SelectedOrder.OrderStatus = OrderStatus.InProduction;
                         return true;
                     }
                     catch (Exception e)

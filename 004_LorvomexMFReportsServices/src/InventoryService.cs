@@ -189,10 +189,9 @@ namespace Lorvomex.MF.Reports.Services
                 // others are skipped and keep their current State.
                 foreach (var bomitem in bomItems.Where(x => x.SelectedInventory.InventoryID == inventoryId))
                 {
-                    // Takes the first row whose Id equals the chosen warehouse. FirstOrDefault
-                    // returns null when no row matches, and SiteStateTrading is then read from
-                    // null. The value used is the trading stock, not the total stock.
-                    var state = GetSitesByIdtw(bomitem.Product.HMID).FirstOrDefault(x => x.Id == inventoryId).SiteStateTrading;
+                    // Takes the first row whose Id equals the chosen warehouse; with no such row the
+                    // stock is 0. The value used is the trading stock, not the total stock.
+                    var state = GetSitesByIdtw(bomitem.Product.HMID).FirstOrDefault(x => x.Id == inventoryId)?.SiteStateTrading ?? 0;
                     // Writes the fetched stock back onto the caller's item. The caller sees the
                     // updated State even when validation fails partway through.
                     bomitem.SelectedInventory.State = state;

@@ -259,7 +259,7 @@ namespace Lorvomex.MF.Reports.Services
                            from hm.dw d
                            where d.magazyn={0} and d.idtw={1} and d.typ=1 and d.iloscdosp>0
                            declare @id_dw int,@qty float,@qtyToSub float;
-                           declare @qtyRZ decimal = (select isnull(sum(rz.iloscrz),0) from hm.rz where rz.idtw={2} and rz.magazyn={3});
+                           declare @qtyRZ float = (select isnull(sum(rz.iloscrz),0) from hm.rz where rz.idtw={2} and rz.magazyn={3});
                            Insert Into @tabDelivery2(IdDelivery,IdSite,DeliveryCode,Qty) select * from @tabDelivery;
                            while exists(select 1 from @tabDelivery2)
                            	begin

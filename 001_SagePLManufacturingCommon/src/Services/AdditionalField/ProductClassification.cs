@@ -38,20 +38,19 @@ namespace Sage.PL.Manufacturing.Common.Services.AdditionalField
             Dictionary<String, Int32> header = new Dictionary<string, int>();
             foreach (DataRow row in classification.Rows)
             {
-                String name = String.IsNullOrEmpty((String)row["Caption"]) ? (String)row["Classifications"] : (String)row["Caption"];
+                String name = String.IsNullOrEmpty(row["Caption"] as String) ? (String)row["Classifications"] : (String)row["Caption"];
                 // Add throws on duplicate display names, which aborts the whole call.
                 header.Add(name, i++);
                 if ((Boolean)row["Dictionary"])
                 {
-                    // Spaces become '#' in the column identifier, but the column_name filter below
-                    // uses the raw name.
+                    // Spaces become '#' in the column identifier and in the column_name filter below.
                     selectStatement = selectStatement + QuoteIdentifier("CDim_" + row["Classifications"].ToString().Replace(' ', '#') + "_Val") + " as " + QuoteIdentifier(name) + ",";
-                    columnSelectStatement = columnSelectStatement + QuoteLiteral("CDim_" + (String)row["Classifications"] + "_Val") + ",";
+                    columnSelectStatement = columnSelectStatement + QuoteLiteral("CDim_" + row["Classifications"].ToString().Replace(' ', '#') + "_Val") + ",";
                 }
                 else
                 {
                     selectStatement = selectStatement + QuoteIdentifier("CDim_" + row["Classifications"].ToString().Replace(' ', '#')) + " as " + QuoteIdentifier(name) + ",";
-                    columnSelectStatement = columnSelectStatement + QuoteLiteral("CDim_" + (String)row["Classifications"]) + ",";
+                    columnSelectStatement = columnSelectStatement + QuoteLiteral("CDim_" + row["Classifications"].ToString().Replace(' ', '#')) + ",";
                 }
             }
             // Removes the trailing comma; with no active classifications the select falls back to

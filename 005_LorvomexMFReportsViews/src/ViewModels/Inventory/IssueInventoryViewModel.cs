@@ -241,11 +241,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
         /// <summary>
         /// Orders marked for traceability go straight to the serial-number choice view, in issue
-        /// rather than correction mode.
+        /// rather than correction mode; with no selected order nothing happens.
         /// </summary>
         private void AfterLoad(object obj)
         {
-            if (OrderRepository.SelectedOrder.Traceability)
+            if (OrderRepository.SelectedOrder?.Traceability == true)
             {
                 IssueChoiceSnViewModel issueChoiceSnViewModel = Ioc.Default.GetRequiredService<IssueChoiceSnViewModel>();
                 issueChoiceSnViewModel.IsCorrectionView = false;
@@ -324,6 +324,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             { DialogButtons = DialogButtons.YesNo, Text = LanguageManager.CommonManager.WantToCreateDocument });
             if (resultDialog == DialogResult.No)
                 return;
+            if (OrderRepository.SelectedOrder.BomItems == null)
+            {
+                _dialogSerivce.ShowMessage(LanguageManager.CommonManager.NoProductsAreIndicated);
+                return;
+            }
             ProgressBarText = LanguageManager.CommonManager.TheDocumentIsBeingIssued ?? "";
             ProgressBarVisibility = Visibility.Visible;
             var shellViewModel = Ioc.Default.GetRequiredService<IShellViewModel>();
@@ -336,12 +341,6 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             if (InventoryIssueViewState == InventoryIssueViewState.Second && SelectedItem != null)
             {
                 SelectedItem.QuantityToRelease = SelectedItem.Deliveries.Sum(c => c.QuantityToRelease);
-            }
-
-            if (OrderRepository.SelectedOrder.BomItems == null)
-            {
-                _dialogSerivce.ShowMessage(LanguageManager.CommonManager.NoProductsAreIndicated);
-                return;
             }
 
             // Task.Run keeps the UI responsive; the await resumes on the calling UI context, where
@@ -449,7 +448,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                                 item.IsSelected = false;
                         }
                     }
-                    
+                    // Back in the list view, the BOM list is rebuilt as SwitchView builds it: no
+                    // placeholder, one page, the product filter.
+                    if (!_isCardView)
+                    {
+                        _isCardView = true;
+                        SwitchView();
+                    }
                 }
                 else
                 {
@@ -477,7 +482,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         SelectDelivery(SelectedItem.Deliveries.FirstOrDefault());
                     }
                 }
-                ViewList.Filter += View_Filter;
+                // The list view pages nothing and keeps its product filter alone.
+                if (_isCardView || InventoryIssueViewState != InventoryIssueViewState.New)
+                    ViewList.Filter += View_Filter;
                 NextPageCommand.CanExecute(null);
             }
             catch { }
@@ -530,6 +537,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     foreach (var item in SelectedItem.Deliveries.Where(x => x.IsSelected))
                         item.IsSelected = false;
                 }
+                if (!_isCardView)
+                {
+                    _isCardView = true;
+                    SwitchView();
+                }
             }
             else
             {
@@ -555,16 +567,17 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 }
             }
 
-            ViewList.Filter += View_Filter;
+            if (_isCardView || InventoryIssueViewState != InventoryIssueViewState.New)
+                ViewList.Filter += View_Filter;
             NextPageCommand.CanExecute(null);
             OnPropertyChanged("SelectedDelivery");
         }
 
         /// <summary>
         /// In New, the item grows by one unit without a stock check. In Second, the item and the
-        /// selected delivery grow together, keeping the item equal to its deliveries' sum. This
-        /// happens only while the delivery's quantity differs from its ProductState by more than
-        /// 0.00001, so a delivery at its ProductState takes no more despite double rounding.
+        /// selected delivery grow together, keeping the item equal to its deliveries' sum, by one
+        /// unit or by what is left below the delivery's ProductState if that is less. A delivery
+        /// within 0.00001 of its ProductState, or above it, takes no more.
         /// </summary>
         private void AddUnitQty(object param)
         {
@@ -578,10 +591,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     case InventoryIssueViewState.Second:
                         if (SelectedDelivery != null)
                         {
-                            if (Math.Abs(SelectedDelivery.ProductState - SelectedDelivery.QuantityToRelease) > 0.00001)
+                            var step = Math.Min(1, SelectedDelivery.ProductState - SelectedDelivery.QuantityToRelease);
+                            if (step > 0.00001)
                             {
-                                bomItem.QuantityToRelease += 1;
-                                SelectedDelivery.QuantityToRelease += 1;
+                                bomItem.QuantityToRelease += step;
+                                SelectedDelivery.QuantityToRelease += step;
                             }
                         }
                         break;
@@ -590,8 +604,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         }
 
         /// <summary>
-        /// In Second, decrements both the item and its first selected delivery, unless that
-        /// delivery is already at zero within 0.000001. In New, only the item is decremented.
+        /// In Second, decrements both the item and its first selected delivery by one unit, or by
+        /// what the delivery holds if that is less, unless the delivery is already at zero within
+        /// 0.000001. In New, only the item is decremented, never below zero.
         /// </summary>
         private void MinusUnitQty(object param)
         {
@@ -600,24 +615,26 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 if (InventoryIssueViewState == InventoryIssueViewState.Second)
                 {
                     Models.Delivery.Delivery delivery = bomItem.Deliveries.FirstOrDefault(x => x.IsSelected == true);
-                    if (delivery != null && Math.Abs(delivery.QuantityToRelease) > 0.000001)
+                    if (delivery != null && delivery.QuantityToRelease > 0.000001)
                     {
-                        bomItem.QuantityToRelease -= 1;
-                        delivery.QuantityToRelease -= 1;
+                        var step = Math.Min(1, delivery.QuantityToRelease);
+                        bomItem.QuantityToRelease -= step;
+                        delivery.QuantityToRelease -= step;
                     }
                 }
                 if (InventoryIssueViewState == InventoryIssueViewState.New)
                 {
-                    bomItem.QuantityToRelease -= 1;
+                    bomItem.QuantityToRelease = Math.Max(0, bomItem.QuantityToRelease - 1);
                 }
             }
             else if (InventoryIssueViewState == InventoryIssueViewState.Second && SelectedItem != null)
-                if (SelectedDelivery != null)
+                if (SelectedDelivery != null && SelectedDelivery.QuantityToRelease > 0.000001)
                 {
                     // Without a BomItem argument, the selected item and SelectedDelivery are used
                     // instead.
-                    SelectedItem.QuantityToRelease -= 1;
-                    SelectedDelivery.QuantityToRelease -= 1;
+                    var step = Math.Min(1, SelectedDelivery.QuantityToRelease);
+                    SelectedItem.QuantityToRelease -= step;
+                    SelectedDelivery.QuantityToRelease -= step;
                 }
         }
 
@@ -818,13 +835,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                                 .TrueForEach(item => item.QuantityToRelease + (double) item.UnitQTY * numberOfSet <=
                                                      (double) (item.SelectedInventory?.State ?? 0)) == false)
                             {
-                                // The largest whole number of sets the stock allows. Example:
-                                // State 10 with UnitQTY 3 gives 3.33, and State 8 with UnitQTY 2
-                                // gives 4; the minimum, 3.33, floors to 3.
+                                // The largest whole number of sets the stock left after the queued
+                                // quantities allows. Example: State 10 with 1 queued and UnitQTY 3
+                                // gives 3, and State 8 with UnitQTY 2 gives 4; the minimum, 3,
+                                // floors to 3, and a stock already used up gives 0.
                                 var minCalculateQuantity = OrderRepository.SelectedOrder.BomItems
                                     .Where(d => d.BomItemState != BomItemState.New)
-                                    .Min(d => (d.SelectedInventory?.State ?? 0) / d.UnitQTY);
-                                minCalculateQuantity = Math.Floor(minCalculateQuantity);
+                                    .Min(d => ((d.SelectedInventory?.State ?? 0) - (decimal) d.QuantityToRelease) / d.UnitQTY);
+                                minCalculateQuantity = Math.Max(0, Math.Floor(minCalculateQuantity));
                                 _dialogSerivce.ShowMessage(
                                     $"{LanguageManager.CommonManager.ThereAreNoStocksToDeliverTheIndicatedNumberOfSets}\n" +
                                     $"{LanguageManager.CommonManager.TheMaximumNumberOfSetsToBeIssued}: {minCalculateQuantity}");
@@ -889,7 +907,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     else if (returnParameters.DialogResult == DialogResult.No)
                     {
                         var prevValue = delivery.QuantityToRelease;
-                        delivery.QuantityToRelease -= numbers;
+                        // Subtracting never takes the delivery below zero.
+                        delivery.QuantityToRelease = Math.Max(0, delivery.QuantityToRelease - numbers);
                         item.QuantityToRelease += delivery.QuantityToRelease - prevValue;
                     }
                 }
@@ -998,10 +1017,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         if (selectedDelivery.QuantityToRelease == 0)
                             continue;
                         // A selected delivery holding more than the chosen stock location's State
-                        // is first cut down to that State.
+                        // is first cut down to that State, and the cut counts towards the gap.
                         if (item.SelectedInventory?.State != null &&
                             selectedDelivery.QuantityToRelease > (double)item.SelectedInventory?.State)
                         {
+                            availableQuantity = Math.Min(0, availableQuantity + selectedDelivery.QuantityToRelease - (double)item.SelectedInventory?.State);
                             selectedDelivery.QuantityToRelease = (double)item.SelectedInventory?.State;
                         }
                         var newQty = availableQuantity + selectedDelivery.QuantityToRelease;
@@ -1031,6 +1051,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         if (item.SelectedInventory?.State != null &&
                             notSelectedDelivery.QuantityToRelease > (double)item.SelectedInventory?.State)
                         {
+                            availableQuantity = Math.Min(0, availableQuantity + notSelectedDelivery.QuantityToRelease - (double)item.SelectedInventory?.State);
                             notSelectedDelivery.QuantityToRelease = (double)item.SelectedInventory?.State;
                         }
                         var newQty = availableQuantity + notSelectedDelivery.QuantityToRelease;

@@ -21,6 +21,7 @@ using Lorvomex.MF.Reports.Views.Views.InventoryDCOD;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -236,11 +237,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             // Re-reads the number from the service first so the quantity checks below use the
             // current made quantity, not the one cached when the screen loaded.
             NumberSerial = _orderBomServices.GetInfoNumberSerial(NumberSerial.IdNumber);
-            // The dot is swapped for a comma before parsing with the current culture, so "2.5" and
-            // "2,5" both parse as 2.5 when the culture's decimal separator is a comma. Nothing
-            // happens if the order, destination site or number is missing or the quantity does not
-            // parse.
-            if (SelectedOrder != null && SelectedBomSite != null && !String.IsNullOrEmpty(IncomeQuantity) && NumberSerial != null && Decimal.TryParse(IncomeQuantity.Replace('.', ','), out Decimal quantityToMake))
+            // The comma is swapped for a dot before parsing as invariant, so "2.5" and "2,5" both
+            // parse as 2.5 whatever the culture's decimal separator. Nothing happens if the order,
+            // destination site or number is missing or the quantity does not parse.
+            if (SelectedOrder != null && SelectedBomSite != null && !String.IsNullOrEmpty(IncomeQuantity) && NumberSerial != null && Decimal.TryParse(IncomeQuantity.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out Decimal quantityToMake))
             {
                 // For a serial number the received quantity must equal exactly what remains: with
                 // 10 planned and 7 made, only 3 is accepted.

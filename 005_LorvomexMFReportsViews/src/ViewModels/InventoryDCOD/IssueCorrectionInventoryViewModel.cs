@@ -15,6 +15,7 @@ using Lorvomex.MF.Reports.Views.Views.InventoryDCOD;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -577,7 +578,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             if (arg is not null
                 && arg is TextChangedEventArgs
                 && !string.IsNullOrEmpty(View.TB_Hidden.Text)
-                && decimal.TryParse(View.TB_Hidden.Text.Replace('.', ','), out decimal qty)
+                && decimal.TryParse(View.TB_Hidden.Text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal qty)
                 && qty >= decimal.Zero
                 && SelectedBomItem != null
                 && SelectedDocument != null

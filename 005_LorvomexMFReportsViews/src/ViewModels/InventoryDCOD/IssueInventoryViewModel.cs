@@ -17,6 +17,7 @@ using Lorvomex.MF.Reports.Common;
 using Lorvomex.MF.Reports.Views.Views.InventoryDCOD;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -523,14 +524,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
         /// <summary>
         /// Adds a quantity to the basket for the selected BOM item, drawing on the selected
-        /// delivery. '.' is turned into ',' before parsing, so the parse expects a comma-decimal
-        /// culture. If the request is larger than the delivery holds, the delivery is drained and
-        /// the rest is passed to a recursive call. For example, asking for 10 against a delivery of
-        /// 4 takes 4 and then recurses with 6.
+        /// delivery. ',' is turned into '.' before parsing, so either mark reads as the decimal
+        /// point whatever the culture. If the request is larger than the delivery holds, the
+        /// delivery is drained and the rest is passed to a recursive call. For example, asking for
+        /// 10 against a delivery of 4 takes 4 and then recurses with 6.
         /// </summary>
         private void AddUnitQTY(object arg)
         {
-            if (arg is string arg2 && decimal.TryParse(arg2.Replace('.', ','), out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
+            if (arg is string arg2 && decimal.TryParse(arg2.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
             {
                 var bomFromView = bomCollection.FirstOrDefault(x => x.IsSelected);
 
@@ -623,8 +624,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
         /// <summary>
         /// Removes a quantity from the basket for the selected item and returns it to the site and
-        /// delivery counters. Unlike the add path, the argument is parsed as given, without
-        /// swapping '.' for ','.
+        /// delivery counters. Unlike the add path, the argument is parsed as given, in the current
+        /// culture.
         /// </summary>
         private void MinusUnitQTY(object arg)
         {
@@ -750,9 +751,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
                 foreach (var bom in bomCollection)
                 {
+                    bom.QtyToRelease = 0;
                     if (bom.QtyCollected < bom.QtyPlanned)
                     {
-                        bom.QtyToRelease = 0;
                         // Each line is selected before its add, because AddUnitQTY works on the
                         // selected item, site and delivery.
                         SetSelectBomItemWithSelectedSite(bom);
@@ -801,16 +802,18 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         {
             // The entered count must parse as a positive number, with '.' accepted as the decimal
             // mark.
-            if (arg is ReturnParameters resultForDialog && resultForDialog.TextValue is not null && decimal.TryParse(resultForDialog.TextValue.Replace('.', ','), out var qty)
+            if (arg is ReturnParameters resultForDialog && resultForDialog.TextValue is not null && decimal.TryParse(resultForDialog.TextValue.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var qty)
                 && qty > 0 && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && bomCollection.Count() > 0)
             {
-                // The basket and every QtyToRelease are reset, so the set count replaces the
-                // previous picks.
-                ItemsToDocument.Clear();
+                // Adding resets the basket and every QtyToRelease, so the set count replaces the
+                // previous picks; subtracting takes the sets off the picks already made.
+                if (resultForDialog.DialogResult == DialogResult.Yes)
+                    ItemsToDocument.Clear();
 
                 foreach (var bom in bomCollection)
                 {
-                    bom.QtyToRelease = 0;
+                    if (resultForDialog.DialogResult == DialogResult.Yes)
+                        bom.QtyToRelease = 0;
                     SetSelectBomItemWithSelectedSite(bom);
 
                     var recipeQty = _orderBomServices.GetItemQtyFromRecipeBom(bom.ItemId, bom.OrderId);
@@ -940,7 +943,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         private void TextChangedFromNumericKeyboard(object arg)
         {
             if (arg is TextChangedEventArgs args && !string.IsNullOrEmpty(View.TB_Hidden.Text)
-                && decimal.TryParse(View.TB_Hidden.Text.Replace('.', ','), out var result) && result >= 0
+                && decimal.TryParse(View.TB_Hidden.Text.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var result) && result >= 0
                 && SelectedBomItem != null && SelectedBomDelivery != null && SelectedBomSite != null)
             {
                 decimal valueDif = 0;
@@ -957,11 +960,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                         valueDif = result - deliveryDoc.Qty;
                 }
 
-                // In the inventory area the target is compared with the sum of all basket lines
-                // for the selected site.
+                // In the inventory area the target is compared with the sum of the selected item's
+                // basket lines for the selected site.
                 if (IsInventoryAreaActive)
                 {
-                    var siteDoc = ItemsToDocument.Where(x => x.IdSite == SelectedBomSite.Id);
+                    var siteDoc = ItemsToDocument.Where(x => x.IdSite == SelectedBomSite.Id && x.IdItem == SelectedBomItem.ItemId);
 
                     if (siteDoc != null && siteDoc.Count() == 0)
                         valueDif = result;
@@ -1056,7 +1059,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     // site. The match ignores case.
                     if (AreaSearch == 1 && SelectedBomItem != null)
                     {
-                        var delivery = _orderBomServices.GetDeliveryInfoBySiteIdAndItemId(SelectedBomItem.SourceSiteId, SelectedBomItem.ItemId).FirstOrDefault(x => x.DeliveryCode.ToUpper() == codeScanner.ToUpper());
+                        var delivery = _orderBomServices.GetDeliveryInfoBySiteIdAndItemId(SelectedBomItem.SourceSiteId, SelectedBomItem.ItemId).FirstOrDefault(x => x.DeliveryCode?.ToUpper() == codeScanner.ToUpper());
 
                         if (delivery == null)
                         {
@@ -1190,6 +1193,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     else
                     {
                         siteList = siteList.Where(x => x.Id == bomItem.SourceSiteId).ToList();
+                        foreach (var item in siteList)
+                            item.SiteStateTrading -= ItemsToDocument.Where(x => x.IdSite == item.Id && x.IdItem == bomItem.ItemId).Sum(x => x.Qty);
                     }
 
                     var siteFromBom = siteList.FirstOrDefault(x => x.Id == bomFromView.SourceSiteId);
@@ -1241,6 +1246,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     else
                     {
                         siteList = siteList.Where(x => x.Id == bomItem.SourceSiteId).ToList();
+                        foreach (var item in siteList)
+                            item.SiteStateTrading -= ItemsToDocument.Where(x => x.IdSite == item.Id && x.IdItem == bomItem.ItemId).Sum(x => x.Qty);
                     }
 
                     var siteFromBom = siteList.FirstOrDefault(x => x.Id == bomFromView.SelectedSiteId) ?? siteList.FirstOrDefault(x => x.Id == bomFromView.SourceSiteId);

@@ -16,8 +16,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 {
     /// <summary>
     /// Two-step dialog: step 1 loads the BOM item and its current delivery, step 2 takes a quantity
-    /// for the scanned delivery. ShoppingCart is edited directly, and TmpShoppingCart holds its
-    /// entries from load so a cancel can put them back.
+    /// for the scanned delivery. ShoppingCart is edited directly, and TmpShoppingCart holds copies
+    /// of its entries from load so a cancel can put them back.
     /// </summary>
     public class ScannerBomViewModel : ObservableObject
     {
@@ -170,13 +170,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 return;
             }
 
-            // Snapshot of the cart references taken before any edits. The entries are shared
-            // objects, so quantities changed on an existing entry are not undone by restoring this
-            // list.
+            // Snapshot of the cart taken before any edits. It holds copies, because the dialog
+            // changes quantities on the cart's own entries; a restore puts copies of these back.
             TmpShoppingCart = new List<InfoToDocument>();
             foreach (var item in ShoppingCart)
             {
-                TmpShoppingCart.Add(item);
+                TmpShoppingCart.Add(Copy(item));
             }
 
             // Step 2 is reached through step 1 so that Bom and Delivery are loaded before the
@@ -219,7 +218,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                         ShoppingCart.Clear();
                         foreach (var item in TmpShoppingCart)
                         {
-                            ShoppingCart.Add(item);
+                            ShoppingCart.Add(Copy(item));
                         }
                         View.DialogResult = false;
                         _dialogService.ShowMessage("Błędnie uzupełnione dane");
@@ -232,7 +231,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     ShoppingCart.Clear();
                     foreach (var item in TmpShoppingCart)
                     {
-                        ShoppingCart.Add(item);
+                        ShoppingCart.Add(Copy(item));
                     }
                     View.DialogResult = false;
                 }
@@ -265,7 +264,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                         var fecthCode = ChangeTextSearch;
                         ClearSerachFiled();
                         // Delivery codes are compared without regard to case.
-                        BomDelivery fecth = _orderBomServices.GetDeliveryInfoBySiteIdAndItemId(Bom.SourceSiteId, Bom.ItemId).FirstOrDefault(x => x.DeliveryCode.ToUpper() == fecthCode.ToUpper());
+                        BomDelivery fecth = _orderBomServices.GetDeliveryInfoBySiteIdAndItemId(Bom.SourceSiteId, Bom.ItemId).FirstOrDefault(x => x.DeliveryCode?.ToUpper() == fecthCode.ToUpper());
 
                         if (fecth == null)
                         {
@@ -286,8 +285,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         }
 
         /// <summary>
-        /// The amount is capped at QtyToRelease and returned to Delivery.Qty. The input may use '.'
-        /// or ',', and '.' is turned into ',' before parsing.
+        /// The amount is capped at QtyToRelease and returned to Delivery.Qty. The input is the
+        /// difference that the QtyToRelease setter formats in the current culture.
         /// </summary>
         private void SubQty(object arg)
         {
@@ -295,7 +294,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             {
                 var str = arg as string;
                 decimal qty;
-                if (str != null && Decimal.TryParse(str.Replace('.', ','), out qty) && Delivery != null && Delivery.Qty >= 0)
+                if (str != null && Decimal.TryParse(str, out qty) && Delivery != null && Delivery.Qty >= 0)
                 {
                     if (qty > QtyToRelease)
                         qty = QtyToRelease;
@@ -318,7 +317,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             {
                 var str = arg as string;
                 decimal qty;
-                if (str != null && Decimal.TryParse(str.Replace('.', ','), out qty) && Delivery != null && Delivery.Qty > 0)
+                if (str != null && Decimal.TryParse(str, out qty) && Delivery != null && Delivery.Qty > 0)
                 {
                     if (qty > Delivery.Qty)
                         qty = Delivery.Qty;
@@ -377,12 +376,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     VisibilityContent = Visibility.Collapsed
                 };
                 // Going back to step 1 drops changes made in this dialog by restoring the
-                // snapshot.
+                // snapshot, and with them the quantity released so far.
                 ShoppingCart.Clear();
                 foreach (var item in TmpShoppingCart)
                 {
-                    ShoppingCart.Add(item);
+                    ShoppingCart.Add(Copy(item));
                 }
+                _qtyToRelease = 0;
+                OnPropertyChanged(nameof(QtyToRelease));
 
                 Bom = _orderBomServices.GetBomInfoBySerialNumberId(NumberSerial.IdNumber).FirstOrDefault(x => x.BomItemId == InfoToDocument.IdOrderBom);
 
@@ -445,6 +446,16 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             }
         }
 
+
+        private static InfoToDocument Copy(InfoToDocument item) => new InfoToDocument
+        {
+            IdOrder = item.IdOrder,
+            IdOrderBom = item.IdOrderBom,
+            IdItem = item.IdItem,
+            IdSite = item.IdSite,
+            IdDelivery = item.IdDelivery,
+            Qty = item.Qty
+        };
 
         #endregion
     }

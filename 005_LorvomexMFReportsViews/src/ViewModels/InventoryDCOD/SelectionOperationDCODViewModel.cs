@@ -81,8 +81,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         #region Private Methods
         private void Loaded()
         {
-            // Nothing is loaded without a selected serial number id. Order is set only when serial
-            // information exists, so both stay from the previous load otherwise.
+            // Nothing is loaded without a selected serial number id. When the id has no serial
+            // information, the previous order and serial are cleared, so no operation opens on them.
             if (_orderRepository.SelectedNumberSerialId != null)
             {
                 var info = _orderBomServices.GetInfoNumberSerial(_orderRepository.SelectedNumberSerialId.Value);
@@ -91,6 +91,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
                     Order = _orderBomServices.GetOrderInfo(info.IdOrder);
                     NumberSerial = info;
+                }
+                else
+                {
+                    Order = null;
+                    NumberSerial = null;
                 }
             }
         }
@@ -101,11 +106,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
         /// <summary>
         /// The command argument names the operation, and each name maps to a view model and a
-        /// separate view key; an unknown name does nothing.
+        /// separate view key; an unknown name, or no serial loaded, does nothing.
         /// </summary>
         private void Navigate(object arg)
         {
-            if (arg != null)
+            if (arg != null && NumberSerial != null)
             {
                 var str = arg as string;
                 if (str != null)

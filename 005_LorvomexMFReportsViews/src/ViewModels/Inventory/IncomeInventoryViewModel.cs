@@ -269,14 +269,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             var blockIncomeOfMoreThanPlannedForLotSize = SettingsService.GetProductionSetting(Defs.ParametersBlockIncomeOfMoreThanPlannedForLotSize);
             // The lot-size limit applies only when the setting is "1" and the lot size is
             // non-zero; a lot size of 0 is treated as "no limit".
-            if (blockIncomeOfMoreThanPlannedForLotSize.Value == "1" && _incomeQuantity > OrderRepository.SelectedOrder.Receipt.LotSize && OrderRepository.SelectedOrder.Receipt.LotSize != 0)
+            if (blockIncomeOfMoreThanPlannedForLotSize?.Value == "1" && _incomeQuantity > OrderRepository.SelectedOrder.Receipt.LotSize && OrderRepository.SelectedOrder.Receipt.LotSize != 0)
             {
                 _dialogService.ShowMessage("Ilość przyjęcia nie może być większa niż wielkość partii");
                 return;
             }
 
             var compareIncomeQuantityWithPlannedQuantity = SettingsService.GetProductionSetting(Defs.ParametersCompareIncomeQuantityWithPlannedQuantity);
-            if (compareIncomeQuantityWithPlannedQuantity.Value == "1")
+            if (compareIncomeQuantityWithPlannedQuantity?.Value == "1")
             {
                 // A null planned quantity cannot be compared, so the receipt is refused before the
                 // ?? 0 fallbacks below could turn it into a plan of zero.
@@ -362,9 +362,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 return;
 
             IEnumerable<Site> sitesObj = _inventoryService.GetSites();
-            // The order's current site is marked so it shows as preselected; this throws if that
-            // site is not in the list returned by GetSites.
-            sitesObj.FirstOrDefault(c => c.Id == OrderRepository.SelectedOrder.SelectedSite.Id).IsSelected = true;
+            // The order's current site is marked so it shows as preselected; an order with no site,
+            // or one missing from the list returned by GetSites, shows no site preselected.
+            Site currentSite = sitesObj.FirstOrDefault(c => c.Id == OrderRepository.SelectedOrder.SelectedSite?.Id);
+            if (currentSite != null)
+                currentSite.IsSelected = true;
 
             List<SelectionItem> items = new List<SelectionItem>();
 

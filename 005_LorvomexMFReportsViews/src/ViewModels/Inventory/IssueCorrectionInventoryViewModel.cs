@@ -357,6 +357,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 
             }
 
+            // The filter ran when the source was swapped, before the page was set, so it runs again.
+            ViewList.View?.Refresh();
             NextPageCommand.CanExecute(null);
             PreviousPageCommand.CanExecute(null);
         }

@@ -120,11 +120,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
 
             ViewList = new CollectionViewSource()
             {
-                Source = OrderRepository.SelectedOrder.OrderOperations.ToList()
+                Source = OrderRepository.SelectedOrder?.OrderOperations.ToList()
             };
             CurrentPage = 1;
             ItemPerPage = 15;
-            TotalPages = CalculateTotalPages(OrderRepository.SelectedOrder.OrderOperations.Count);
+            TotalPages = CalculateTotalPages(OrderRepository.SelectedOrder?.OrderOperations.Count ?? 0);
             ViewList.Filter += View_Filter;
             PreviousPageEnabled = false;
             NextPageCommand.CanExecute(null);
@@ -177,7 +177,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
                         // the merged entry matching both is picked and the screen returns without
                         // showing a list. If nothing matches, item is null, SelectItem ignores it
                         // and the list stays empty.
-                        var item = MachineCenterRepository.MergedMachinesCollection?.FirstOrDefault(c => c.Machine.ID == OrderRepository.SelectedOperation.Machine.ID && c.MachineCenter.ID == OrderRepository.SelectedOperation.MachineCenterId);
+                        var item = MachineCenterRepository.MergedMachinesCollection?.FirstOrDefault(c => c.Machine?.ID == OrderRepository.SelectedOperation.Machine.ID && c.MachineCenter?.ID == OrderRepository.SelectedOperation.MachineCenterId);
                         // SelectItem has no await on the MergedMachines path, so the selection and
                         // the return have already happened when this call comes back.
                         SelectItem(item).ConfigureAwait(true);
@@ -267,7 +267,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.WorkCard
         private Task ApplyBrushes()
         {
             // Entries without a centre form one group under a null key. Colours go to every merged
-            // entry, not only the ones listed.
+            // entry, not only the ones listed; with no merged collection there is nothing to colour.
+            if (MachineCenterRepository.MergedMachinesCollection == null)
+                return Task.CompletedTask;
             var mergedItems = MachineCenterRepository.MergedMachinesCollection.GroupBy(c => c.MachineCenter?.ID);
 
             var count = 1;

@@ -350,7 +350,7 @@ public class WorkCardViewModel : ObservableObject
 
         // When the issue-check setting is "1", an operation may start only if material issue
         // documents exist for the order.
-        var stateIssueExistCheckToStartOperation = _settingsService.GetProductionSetting(Defs.ParametersCheckIssueExistBeforeOperationStart).Value;
+        var stateIssueExistCheckToStartOperation = _settingsService.GetProductionSetting(Defs.ParametersCheckIssueExistBeforeOperationStart)?.Value;
         if (stateIssueExistCheckToStartOperation == "1")
         {
             if (!_bomService.AreIssueDocumentsExists(OrderRepository.SelectedOrder))

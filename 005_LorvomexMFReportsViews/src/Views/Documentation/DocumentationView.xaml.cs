@@ -10,6 +10,7 @@ using DevExpress.XtraRichEdit;
 using DevExpress.XtraSpreadsheet.Printing;
 using Microsoft.Win32;
 using Lorvomex.MF.Reports.Common.Navigation;
+using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Models.Attachment;
 using Lorvomex.MF.Reports.Models.DialogBox;
 using Lorvomex.MF.Reports.Models.User;
@@ -80,10 +81,10 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
                                 richEdit.LoadDocument(ms, DocumentFormat.PlainText);
                                 break;
 
-                            // DOC content is loaded with the OpenXml reader, the same as DOCX.
+                            // DOC content is the binary Word format, with its own reader.
                             case ".DOC":
                             {
-                                richEdit.LoadDocument(ms, DocumentFormat.OpenXml);
+                                richEdit.LoadDocument(ms, DocumentFormat.Doc);
                                 break;
                             }
 
@@ -105,6 +106,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
             }
             catch (Exception)
             {
+                CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetService<IDialogService>()?.ShowMessage((DataContext as DocumentationViewModel)?.LanguageManager.CommonManager.Error);
             }
         }
 
@@ -256,15 +258,15 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
         }
 
         /// <summary>
-        /// Async void: failures cannot reach the caller and are swallowed by the catch below.
+        /// Async void: failures cannot reach the caller, so the catch below reports them to the user.
         /// </summary>
         private async static void PrintImage(DocumentationViewModel documentationViewModel1)
         {
             try
             {
                 // The report is built before the dialog, so an unreadable image throws here and
-                // nothing is shown.
-                var tool = PrepareImageToPrint(documentationViewModel1);
+                // only the error is shown. The tool is released once printing or the selection ends.
+                using var tool = PrepareImageToPrint(documentationViewModel1);
                 var result = documentationViewModel1.AskForPrinterSelection();
                 switch (result)
                 {
@@ -304,6 +306,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
             }
             catch (Exception)
             {
+                CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetService<IDialogService>()?.ShowMessage(documentationViewModel1.LanguageManager.CommonManager.Error);
             }
         }
 

@@ -151,13 +151,21 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 
         /// <summary>
         /// The database read runs off the UI thread, and the continuation fills the collections
-        /// back on the calling context. The top-bar button switches between card and grid layouts.
+        /// back on the calling context. A failure is shown to the user and the progress bar is
+        /// still hidden. The top-bar button switches between card and grid layouts.
         /// </summary>
         private async Task Loaded()
         {
             ProgressBarVisibility = Visibility.Visible;
-            var jobsFromDb = await Task.Run(() => GetOperationsFromDb());
-            SetOperations(jobsFromDb);
+            try
+            {
+                var jobsFromDb = await Task.Run(() => GetOperationsFromDb());
+                SetOperations(jobsFromDb);
+            }
+            catch (Exception ex)
+            {
+                _dialogService.ShowMessage(ex.Message);
+            }
             ProgressBarVisibility = Visibility.Hidden;
             var switchViewButton = new ButtonDescription
             {
@@ -193,9 +201,16 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         {
             if (startedOperation is OperationListView jobView)
             {
-                var job = _jobService.GetUserOperationByPlannedJobId(jobView.PlannedJobId, UserRepository.SelectedUser.ID);
-                _jobService.CheckIsCompleted(job?.Id ?? -1);
-                await RefreshView();
+                try
+                {
+                    var job = _jobService.GetUserOperationByPlannedJobId(jobView.PlannedJobId, UserRepository.SelectedUser.ID);
+                    _jobService.CheckIsCompleted(job?.Id ?? -1);
+                    await RefreshView();
+                }
+                catch (Exception ex)
+                {
+                    _dialogService.ShowMessage(ex.Message);
+                }
             }
         }
 
@@ -297,7 +312,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                             var startedJob = _jobService.GetStartedJobWithWithFinshedJobAndPlanedJobById(jobFromDB.StartedJob.Id);
                             if (startedJob?.MachineID != null)
                             {
-                                _machineCenterRepository.SelectedMergedMachines = _machineCenterRepository.MergedMachinesCollection.FirstOrDefault(xx => xx.Machine.ID == startedJob.MachineID);
+                                _machineCenterRepository.SelectedMergedMachines = _machineCenterRepository.MergedMachinesCollection.FirstOrDefault(xx => xx.Machine.ID == startedJob.MachineID
+                                    && (startedJob.Machine == null || xx.MachineCenter?.ID == startedJob.Machine.MachineCenterId));
                             }
                             else
                             {

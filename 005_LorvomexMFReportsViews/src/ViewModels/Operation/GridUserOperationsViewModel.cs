@@ -199,9 +199,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             {
                 var userOperation = _jobService.GetUserOperationByPlannedJobId(currentlyOperationChosen.PlannedJobId, UserRepository.SelectedUser.ID);
                 // With no matching user operation, -1 is passed on, which matches no stored id.
-                _jobService.CheckIsCompleted(userOperation?.Id ?? -1);
+                if (!_jobService.CheckIsCompleted(userOperation?.Id ?? -1))
+                {
+                    _dialogService.ShowMessage(LanguageManager.CommonManager.HasNotBeenCompleted);
+                    return;
+                }
 
-                // The row is marked complete locally right after CheckIsCompleted, without
+                // The row is marked complete locally once CheckIsCompleted has stored it, without
                 // reloading, and its button is rebuilt so it hides.
                 currentlyOperationChosen.OperationCompleted = true;
                 currentlyOperationChosen.JobStatus = JobStatus.Completed;
@@ -316,7 +320,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                         if (startedJob?.MachineID is not null)
                         {
                             _machineCenterRepository.SelectedMergedMachines =
-                            _machineCenterRepository.MergedMachinesCollection.FirstOrDefault(xx => xx.Machine.ID == startedJob.MachineID);
+                            _machineCenterRepository.MergedMachinesCollection.FirstOrDefault(xx => xx.Machine.ID == startedJob.MachineID
+                                && (startedJob.Machine == null || xx.MachineCenter?.ID == startedJob.Machine.MachineCenterId));
                         }
                         else
                         {
@@ -379,7 +384,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         }
 
         /// <summary>
-        /// Runs on a worker thread. Any failure is ignored and the previous Jobs collection stays.
+        /// Runs on a worker thread. A failure is shown to the user and the previous Jobs collection
+        /// stays.
         /// </summary>
         private void GetOperations()
         {
@@ -399,8 +405,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 Jobs = new ObservableCollection<OperationListView>(jobs.OrderBy(c => c.OperationCompleted));
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                _dialogService.ShowMessage(e.Message);
             }
         }
 

@@ -9,6 +9,7 @@ using CommunityToolkit.Mvvm.Input;
 using DevExpress.Utils.Extensions;
 using Lorvomex.MF.Reports.Common.PaginationBase;
 using Lorvomex.MF.Reports.Common.PaginationBase.Commands;
+using Lorvomex.MF.Reports.Interface.IDialogBox;
 using Lorvomex.MF.Reports.Interface.IObsoleteRepository;
 using Lorvomex.MF.Reports.Interface.IServices;
 using Lorvomex.MF.Reports.Interface.IViewModel;
@@ -36,10 +37,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
         private readonly IJobService _jobService;
         private readonly INumericKeyboardServices _numericKeyboardServices;
         private readonly IKeyboardServices _keyboardServices;
+        private readonly IDialogService _dialogService;
         private ICommand ScanCommand;
 
         public SelectionViewModel(IShellViewModel shellViewModel, ISettingsService settingsService, IUserRepository userRepository,
-            IJobService jobService, INumericKeyboardServices numericKeyboardServices, IKeyboardServices keyboardServices)
+            IJobService jobService, INumericKeyboardServices numericKeyboardServices, IKeyboardServices keyboardServices, IDialogService dialogService)
         {
             NextPageCommand = new NextPageCommand(this);
             PreviousPageCommand = new PreviousPageCommand(this);
@@ -67,6 +69,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
             _jobService = jobService;
             _numericKeyboardServices = numericKeyboardServices;
             _keyboardServices = keyboardServices;
+            _dialogService = dialogService;
             
         }
 
@@ -90,7 +93,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
                         var starterJob =
                             _jobService.GetStartedJobWithWithFinshedJobAndPlanedJobById(_userRepository.SelectedUser
                                 .StartedJob.Id);
-                        string Comment=starterJob.FinishedJob.Comments;
+                        string Comment=starterJob?.FinishedJob?.Comments;
                         // With no comment saved, navigation, logout and scanning are disabled, and
                         // the operator stays on this screen until a note is chosen. UnLoaded is
                         // the only place shown that turns them back on.
@@ -244,8 +247,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
 
         /// <summary>
         /// Rebuilds the paged view from the first page. For example, 4 columns by 4 rows gives 16
-        /// items per page, so 35 items make 3 pages. A null ItemsSource counts as zero items. Any
-        /// exception here leaves the view as it was.
+        /// items per page, so 35 items make 3 pages. A null ItemsSource counts as zero items. An
+        /// exception here is shown to the user.
         /// </summary>
         private void InitializeViewList()
         {
@@ -261,7 +264,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
             }
             catch (Exception ex)
             {
-                // ignored
+                _dialogService.ShowMessage(ex.Message);
             }
         }
     }

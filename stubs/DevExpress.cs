@@ -266,7 +266,7 @@ namespace DevExpress.Xpf.RichEdit
 
 namespace DevExpress.XtraRichEdit
 {
-    public enum DocumentFormat { PlainText, OpenXml, Rtf }
+    public enum DocumentFormat { PlainText, OpenXml, Rtf, Doc }
 }
 
 // Namespaces the code imports but calls nothing from: only the namespace stands in.

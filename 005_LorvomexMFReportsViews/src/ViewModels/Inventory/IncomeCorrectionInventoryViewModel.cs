@@ -18,6 +18,7 @@ using Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD;
 using Lorvomex.MF.Reports.Views.Views.Inventory;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
@@ -250,12 +251,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             get => _incomeQuantitySelectedString;
             set
             {
-                // Whitespace is removed and '.' becomes ',', so parsing depends on the current
-                // culture using a comma decimal separator.
+                // Whitespace is removed and '.' becomes ','; the comma parses as the decimal
+                // separator whatever the culture.
                 value = Regex.Replace(value, @"\s+", "");
                 value = value.Replace('.', ',');
                 _incomeQuantitySelectedString = value;
-                if (decimal.TryParse(_incomeQuantitySelectedString, out var valueParsed))
+                if (decimal.TryParse(_incomeQuantitySelectedString.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var valueParsed))
                 {
                     // Base quantity is the entered value times the factor, rounded to 4 places.
                     // G29 drops trailing zeros: 2.5 with factor 12 gives "30", and 1.00005 with
@@ -284,7 +285,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 value = value.Replace('.', ',');
                 _incomeQuantityString = value;
 
-                if (decimal.TryParse(_incomeQuantityString, out var valueParsed))
+                if (decimal.TryParse(_incomeQuantityString.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var valueParsed))
                 {
                     _incomeQuantity = valueParsed;
                     // Reverse conversion: 30 in the base unit with factor 12 shows "2,5". A zero

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -417,14 +418,13 @@ public class IncomeInventoryTrashViewModel : ObservableObject
         get => _incomeQuantitySelected;
         set
         {
-            // Whitespace is removed and dots become commas before parsing. Parsing uses the
-            // current culture, so with a comma decimal separator "1 234.5" becomes "1234,5" and
-            // parses as 1234.5.
+            // Whitespace is removed and dots become commas, so "1 234.5" becomes "1234,5" and
+            // parses as 1234.5 whatever the culture.
             value = Regex.Replace(value, @"\s+", "");
             value = value.Replace('.', ',');
             _incomeQuantitySelected = value;
 
-            if (decimal.TryParse(_incomeQuantitySelected, out decimal incomeQuantity))
+            if (decimal.TryParse(_incomeQuantitySelected.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal incomeQuantity))
             {
                 _incomeQuantity = incomeQuantity;
             }

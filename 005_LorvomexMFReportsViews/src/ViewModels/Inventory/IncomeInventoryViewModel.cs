@@ -24,6 +24,7 @@ using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -690,14 +691,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             get { return _incomeQuantitySelectedString; }
             set
             {
-                // Whitespace is stripped and '.' turned into ',' before parsing, so "1 234.5"
-                // becomes "1234,5"; parsing then uses the current culture, so the ',' form only
-                // parses as a decimal separator where the culture uses a comma.
+                // Whitespace is stripped and '.' turned into ',', so "1 234.5" becomes "1234,5",
+                // and the ',' parses as the decimal separator whatever the culture.
                 value = Regex.Replace(value, @"\s+", "");
                 var val = value.Replace('.', ',');
                 _incomeQuantitySelectedString = val;
 
-                if (decimal.TryParse(_incomeQuantitySelectedString, out decimal incomeSelectedQty))
+                if (decimal.TryParse(_incomeQuantitySelectedString.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal incomeSelectedQty))
                 {
                     // A value in the selected unit is multiplied by the converter and rounded to 4
                     // places to get the base-unit quantity, e.g. 2,5 with a converter of 12 gives
@@ -731,7 +731,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 var val = value.Replace('.', ',');
                 _incomeQuantityString = val;
 
-                if (decimal.TryParse(_incomeQuantityString, out decimal incomeQty))
+                if (decimal.TryParse(_incomeQuantityString.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal incomeQty))
                 {
                     _incomeQuantity = incomeQty;
                     // This is the inverse of the conversion in IncomeQuantitySelected: the

@@ -23,6 +23,7 @@ using Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD;
 using Lorvomex.MF.Reports.Views.Views.Inventory;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -815,10 +816,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         {
             if (arg is ReturnParameters returnParameters)
             {
-                // double.TryParse uses the current culture. Turning dots into commas lets input
-                // typed with a dot parse where the comma is the decimal separator. Text that does
-                // not parse changes nothing, but the keyboard is still closed.
-                var correctValue = double.TryParse(returnParameters.TextValue.Replace('.', ','), out var numberOfSet);
+                // Commas become dots and the text is read as invariant, so either mark parses as
+                // the decimal separator whatever the culture. Text that does not parse changes
+                // nothing, but the keyboard is still closed.
+                var correctValue = double.TryParse(returnParameters.TextValue.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var numberOfSet);
                 if (correctValue)
                 {
                     // Set counts keep at most four decimals, e.g. 1.23456 becomes 1.2346.

@@ -12,6 +12,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -138,10 +139,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         private void MakeInventoryDoc()
         {
             // The new quantity must be between zero and the currently received quantity, excluding
-            // that quantity itself. A dot is turned into a comma before parsing, so parsing
-            // expects a comma decimal separator. For example, with 10 received, "7.5" is accepted
-            // and "10" is rejected.
-            if (!(SelectedDocumentInventory is null) && !string.IsNullOrEmpty(QuantityAfterCorrection) && decimal.TryParse(QuantityAfterCorrection.Replace('.', ','), out decimal qty) && qty >= decimal.Zero && qty < SelectedDocumentInventory.QtyAfterCorrection)
+            // that quantity itself. A comma is turned into a dot and the text read as invariant,
+            // so either mark is the decimal separator. For example, with 10 received, "7.5" is
+            // accepted and "10" is rejected.
+            if (!(SelectedDocumentInventory is null) && !string.IsNullOrEmpty(QuantityAfterCorrection) && decimal.TryParse(QuantityAfterCorrection.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal qty) && qty >= decimal.Zero && qty < SelectedDocumentInventory.QtyAfterCorrection)
             {
                 DocumentIncomeCorrection document = new DocumentIncomeCorrection()
                 {

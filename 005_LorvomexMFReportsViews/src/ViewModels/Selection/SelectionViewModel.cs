@@ -93,7 +93,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
                         var starterJob =
                             _jobService.GetStartedJobWithWithFinshedJobAndPlanedJobById(_userRepository.SelectedUser
                                 .StartedJob.Id);
-                        string Comment=starterJob?.FinishedJob?.Comments;
+                        string Comment=starterJob.FinishedJob.Comments;
                         // With no comment saved, navigation, logout and scanning are disabled, and
                         // the operator stays on this screen until a note is chosen. UnLoaded is
                         // the only place shown that turns them back on.

@@ -34,11 +34,11 @@ namespace Sage.PL.Manufacturing.Common
             // The first resource whose full manifest name ends with the given text wins, so a
             // short suffix can match an unintended resource; the match is case-sensitive and
             // culture-sensitive.
-            foreach (string ss in resources)
+            foreach (string resourceName in resources)
             {
-                if (ss.EndsWith(name))
+                if (resourceName.EndsWith(name))
                 {
-                    return new System.IO.StreamReader(assembly.GetManifestResourceStream(ss));
+                    return new System.IO.StreamReader(assembly.GetManifestResourceStream(resourceName));
                 }
             }
 

@@ -173,9 +173,9 @@ namespace Sage.PL.Manufacturing.Common
                     {
                         // Without ?. a null scalar would throw here, but isnull in the query
                         // always yields a value.
-                        var x = new SqlCommand(sql, conn).ExecuteScalar().ToString();
+                        var value = new SqlCommand(sql, conn).ExecuteScalar().ToString();
                         decimal res;
-                        if (decimal.TryParse(x, out res))
+                        if (decimal.TryParse(value, out res))
                         {
                             return res;
                         }
@@ -199,9 +199,9 @@ namespace Sage.PL.Manufacturing.Common
                     string sql = string.Format(@"select top 1 id from hm.RZ where bazadokrz=45 and bazapozrz = 30 and idpozrz={0}",idZp);
                     if (!string.IsNullOrEmpty(sql))
                     {
-                        var x = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
+                        var value = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
                         int res;
-                        if (int.TryParse(x, out res))
+                        if (int.TryParse(value, out res))
                         {
                             return res;
                         }
@@ -225,9 +225,9 @@ namespace Sage.PL.Manufacturing.Common
                     string sql = string.Format(@"select top 1 super from hm.ZP where id={0}", idZp);
                     if (!string.IsNullOrEmpty(sql))
                     {
-                        var x = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
+                        var value = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
                         int res;
-                        if (int.TryParse(x, out res))
+                        if (int.TryParse(value, out res))
                         {
                             return res;
                         }
@@ -251,9 +251,9 @@ namespace Sage.PL.Manufacturing.Common
                     string sql = string.Format(@"select top 1 khid from hm.ZO where id={0}", idZo);
                     if (!string.IsNullOrEmpty(sql))
                     {
-                        var x = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
+                        var value = new SqlCommand(sql, conn).ExecuteScalar()?.ToString();
                         int res;
-                        if (int.TryParse(x, out res))
+                        if (int.TryParse(value, out res))
                         {
                             return res;
                         }
@@ -291,7 +291,7 @@ namespace Sage.PL.Manufacturing.Common
         /// </summary>
         public static List<ResrvationInfoFromProduction> GetInfoAboutResrvationFromProduction(SqlConnection sqlConnection,int idMz)
         {
-            List<ResrvationInfoFromProduction> reznevations = new List<ResrvationInfoFromProduction>();
+            List<ResrvationInfoFromProduction> reservations = new List<ResrvationInfoFromProduction>();
             try
             {
                 using (SqlConnection conn = new SqlConnection(SqlConnectionToConnectionString(sqlConnection)))
@@ -316,14 +316,14 @@ namespace Sage.PL.Manufacturing.Common
                                 // or numeric.
                                 resrvationInfo.Qty = (double)rd.GetDecimal(3);
                                 resrvationInfo.IdMz = rd.GetInt32(4);
-                                reznevations.Add(resrvationInfo);
+                                reservations.Add(resrvationInfo);
                             }
                         }
                     }
                 }
             }
             catch { }
-            return reznevations;
+            return reservations;
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace Sage.PL.Manufacturing.Common
         /// </summary>
         public static List<ReservationSalesOrder> GetIdsRzResrvationFromProduction(SqlConnection sqlConnection, int idMz)
         {
-            List<ReservationSalesOrder> reznevations = new List<ReservationSalesOrder>();
+            List<ReservationSalesOrder> reservations = new List<ReservationSalesOrder>();
             try
             {
                 using (SqlConnection conn = new SqlConnection(SqlConnectionToConnectionString(sqlConnection)))
@@ -349,14 +349,14 @@ namespace Sage.PL.Manufacturing.Common
                                 reservationSalesOrder.Id = rd.GetInt32(0);
                                 reservationSalesOrder.IdZP= rd.GetInt32(1);
                                 reservationSalesOrder.Qty = (decimal)rd.GetDouble(2);
-                                reznevations.Add(reservationSalesOrder);
+                                reservations.Add(reservationSalesOrder);
                             }
                         }
                     }
                 }
             }
             catch { }
-            return reznevations;
+            return reservations;
         }
 
         /// <summary>

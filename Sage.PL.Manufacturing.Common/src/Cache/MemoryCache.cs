@@ -86,12 +86,9 @@ namespace Sage.PL.Manufacturing.Common.Cache
         /// <summary>
         /// Reads the dictionary directly and throws if cache is null.
         /// </summary>
-        public Boolean TryGetValue(String key, out TValue i)
+        public Boolean TryGetValue(String key, out TValue value)
         {
-            TValue item;
-            Boolean result = this.cache.TryGetValue(key, out item);
-            i = item;
-            return result;
+            return this.cache.TryGetValue(key, out value);
         }
     }
 }

@@ -40,11 +40,11 @@ namespace Sage.PL.Manufacturing.Common.Services.AdditionalField
                 // The minimum and maximum sizes are set equal to fix the item at 480 px wide.
                 layoutControlItem.TextAlignMode = TextAlignModeItem.CustomSize;
                 layoutControlItem.TextToControlDistance = 2;
-                System.Drawing.Size name = new System.Drawing.Size(480, 20 * howManyLine);
+                System.Drawing.Size size = new System.Drawing.Size(480, 20 * howManyLine);
                 layoutControlItem.TextSize = new System.Drawing.Size(250, 20 * howManyLine);
                 layoutControlItem.SizeConstraintsType = SizeConstraintsType.Custom;
-                layoutControlItem.MaxSize = name;
-                layoutControlItem.MinSize = name;
+                layoutControlItem.MaxSize = size;
+                layoutControlItem.MinSize = size;
 
 
             }

@@ -87,7 +87,7 @@ namespace Sage.PL.Manufacturing.Common.Services.AdditionalField
             {
                 foreach (DataColumn col in productClassification.Columns)
                 {
-                    result.Add(new AdditionalFieldData() { Nazwa = col.ColumnName.ToString(), Wartosc = row[col].ToString() });
+                    result.Add(new AdditionalFieldData() { Nazwa = col.ColumnName, Wartosc = row[col].ToString() });
                 }
             }
             return result; 

@@ -15,14 +15,14 @@ namespace Sage.PL.Manufacturing.Common.Services.Permissions
             Boolean result = false;
             try
             {
-                IOperation po;
-                FEKOperations.GetOperation(operationCode, out po);
-                if (po != null)
+                IOperation operation;
+                FEKOperations.GetOperation(operationCode, out operation);
+                if (operation != null)
                 {
 
                     FOPermissions.VerifyAccess(UserId,
                        out result,
-                       po.Id);
+                       operation.Id);
                     return result;
                 }
             }

@@ -311,17 +311,17 @@ namespace Lorvomex.MF.Reports.Services
                         using (SqlConnection connection = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString))
                         {
                             connection.Open();
-                            var sqlInsertIntoPwHelper = string.Empty;
+                            var sqlInsertIntoRwHelper = string.Empty;
                             // Links each created issue line to the reservation BOM row of the
                             // serial number, matched through the line's ProductionLineID, which is
                             // its order BOM line.
                             foreach (var x in resultInfo.LpToPositionInfoList)
                             {
-                                sqlInsertIntoPwHelper = $@"insert into mf.ProductionDeliveryRwRelation(DeliveryReservationBomId,InventoryDocumentId,OptimisticLockField)
+                                sqlInsertIntoRwHelper = $@"insert into mf.ProductionDeliveryRwRelation(DeliveryReservationBomId,InventoryDocumentId,OptimisticLockField)
                                     values((select top 1 Id from mf.ProductionDeliveryBom
                                     where orderBomId=(select top 1 ProductionLineID  from hm.MZ where id={x.Item2.DocumentPositionId})
                                     and DeliveryReservationId={serialNumberId}),{x.Item2.DocumentPositionId},0)";
-                                using (SqlCommand commandRw = new SqlCommand(sqlInsertIntoPwHelper, connection))
+                                using (SqlCommand commandRw = new SqlCommand(sqlInsertIntoRwHelper, connection))
                                 {
                                     commandRw.ExecuteNonQuery();
                                 }
@@ -392,9 +392,9 @@ namespace Lorvomex.MF.Reports.Services
 
                 // As with issues, the receipt group comes from the selected order and falls back
                 // to 0.
-                var reciptGreage = _unitOfWork.ProductionReceipts.Get(_orderRepository.SelectedOrder.ReceiptID ?? -1)?.ReceiptGroup;
+                var receiptGroup = _unitOfWork.ProductionReceipts.Get(_orderRepository.SelectedOrder.ReceiptID ?? -1)?.ReceiptGroup;
                 var result = GlobalIntegration.IntegrationService.CreateIncomeDocument(DatabaseConnectionSupplier.SAConnectionString,
-                    inventoryDocument, documentIncome.OrderId, documentIncome.OrderDocNumber, documentNumberInfo, "PMF", bufor, numberSerial.Number, 0, documentIncome.Description, reciptGreage ?? 0, countryOfOrygin);
+                    inventoryDocument, documentIncome.OrderId, documentIncome.OrderDocNumber, documentNumberInfo, "PMF", bufor, numberSerial.Number, 0, documentIncome.Description, receiptGroup ?? 0, countryOfOrygin);
                 if (result is Success resultInfoSuccess)
                 {
                     if (resultInfoSuccess.ReturnValue is DocumentsResultsInfo.IncomeDocumentInfo)
@@ -407,9 +407,9 @@ namespace Lorvomex.MF.Reports.Services
                             // GetDocumentsToCorrectionByNumber later reads this link.
                             string sqlInsertIntoPwHelper = $@"insert into mf.ProductionDeliveryPwRelation (DeliveryReservationId,InventoryDocumentId,OptimisticLockField)
                                    values({numberSerial.IdNumber},{resultInfo.StockDocLineId},0)";
-                            using (SqlCommand commandRw = new SqlCommand(sqlInsertIntoPwHelper, connection))
+                            using (SqlCommand commandPw = new SqlCommand(sqlInsertIntoPwHelper, connection))
                             {
-                                commandRw.ExecuteNonQuery();
+                                commandPw.ExecuteNonQuery();
                             }
 
                             var sqlUpdateUserOnDocument = $@"IF EXISTS (SELECT * FROM [HM].[MG] WHERE [id] = {resultInfo.StockDocumentId} )" +
@@ -542,7 +542,7 @@ namespace Lorvomex.MF.Reports.Services
                                     }
 
                                     var setValue = reservation.Deliveries.Sum(d => d.Qty);
-                                    var result2 = GlobalIntegration.IntegrationService.CreateOrUpdateResrvation(
+                                    var reservationResult = GlobalIntegration.IntegrationService.CreateOrUpdateResrvation(
                                         DatabaseConnectionSupplier.SAConnectionString, reservation,
                                         GlobalIntegration.GetIdRZ(
                                             new SqlConnection(DatabaseConnectionSupplier.SAConnectionString),
@@ -551,7 +551,7 @@ namespace Lorvomex.MF.Reports.Services
                                     // reservation call succeeds, and only then are the delivery
                                     // remainders and qtyToSet reduced. When the history row cannot
                                     // be written, no further demand is reserved.
-                                    if (result2 is Success)
+                                    if (reservationResult is Success)
                                     {
                                         if (!GlobalIntegration.InsertInfoAboutResrvation(
                                             new SqlConnection(DatabaseConnectionSupplier.SAConnectionString),
@@ -566,21 +566,21 @@ namespace Lorvomex.MF.Reports.Services
                                     // Used-up deliveries are removed.
                                     foreach (var delivery in reservation.Deliveries)
                                     {
-                                        var deliveryQty= deliveries.FirstOrDefault(d => d.IdDW == delivery.IdDW);
-                                        if (deliveryQty != null)
+                                        var remainingDelivery= deliveries.FirstOrDefault(d => d.IdDW == delivery.IdDW);
+                                        if (remainingDelivery != null)
                                         {
-                                            if (deliveryQty.Qty>delivery.Qty)
+                                            if (remainingDelivery.Qty>delivery.Qty)
                                             {
-                                                deliveryQty.Qty = deliveryQty.Qty - delivery.Qty;
+                                                remainingDelivery.Qty = remainingDelivery.Qty - delivery.Qty;
                                             }
                                             else
                                             {
-                                                deliveries.Remove(deliveryQty);
+                                                deliveries.Remove(remainingDelivery);
                                             }
                                         }
                                     }
 
-                                    qtyToSet -= (double)setValue;
+                                    qtyToSet -= setValue;
                                 }
                             }
                         }

@@ -121,8 +121,7 @@ namespace Lorvomex.MF.Reports.Services
                                       left  join hm.kh k on k.id=s.ExtSiteID ";
                 
                 // A null result is replaced by an empty list, so callers always get a sequence.
-                var result = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomSite>(query) ?? new List<BomSite>();
-                return result;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomSite>(query) ?? new List<BomSite>();
             }, InventoryServiceMethod.GetSitesByIdtw, idtw);
 
         }
@@ -172,8 +171,7 @@ namespace Lorvomex.MF.Reports.Services
                                        left join hm.SM i on i.magazyn=s.id and i.idtw=ob.ItemID";
 
                 // A null result becomes an empty list, as in GetSitesByIdtw.
-                var result = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<DeliveryToReturn>(query) ?? new List<DeliveryToReturn>();
-                return result;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<DeliveryToReturn>(query) ?? new List<DeliveryToReturn>();
             }, InventoryServiceMethod.GetDeliveryWithQtyToReturnByBomIdAndSerialNumberId, bomitemId, serialNumberId);
         }
 

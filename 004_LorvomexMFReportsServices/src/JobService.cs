@@ -199,7 +199,7 @@ namespace Lorvomex.MF.Reports.Services
                     var user = _userRepository.SelectedUser;
                     if (user != null && user.ID == userId)
                         user.UserOperations.AddRange(result);
-                    return (ICollection<OperationListView>)result;
+                    return result;
                 },
                 JobServiceMethod.GetUserOperationListView,
                 userId) ?? new List<OperationListView>();
@@ -213,7 +213,7 @@ namespace Lorvomex.MF.Reports.Services
                 () =>
                 {
                     var shownSince = DateTime.Now - CompletedJobsShownFor;
-                    return (ICollection<OperationListView>)(operations ?? new List<OperationListView>())
+                    return (operations ?? new List<OperationListView>())
                         .Where(x => x != null)
                         .Where(x => x.JobStatus != JobStatus.Completed || (x.DateEnd ?? x.DateStart ?? x.OperationDate) >= shownSince)
                         .OrderBy(x => x.OperationDate ?? DateTime.MaxValue)

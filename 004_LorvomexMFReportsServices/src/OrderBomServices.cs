@@ -50,8 +50,7 @@ namespace Lorvomex.MF.Reports.Services
                            join mf.ProductionOrder o on o.ID=xd.OrderID
                            where o.id={0}", orderId);
 
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<NumberSerial>(sql) ?? new List<NumberSerial>();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<NumberSerial>(sql) ?? new List<NumberSerial>();
             }, OrderBomServicesMethod.GetNumberSerial, orderId);            
         }
 
@@ -80,8 +79,7 @@ namespace Lorvomex.MF.Reports.Services
                            join mf.ProductionOrder o on o.ID=xd.OrderID
                            where xd.ID={0}", numberSerialId);
 
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<NumberSerial>(sql).FirstOrDefault();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<NumberSerial>(sql).FirstOrDefault();
             }, OrderBomServicesMethod.GetInfoNumberSerial, numberSerialId);
         }
 
@@ -123,8 +121,7 @@ namespace Lorvomex.MF.Reports.Services
 
                 // The method returns null for an unknown order id. Stock values default to 0 when
                 // the destination warehouse has no stock row for the item.
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<OrderDCOD>(sql).FirstOrDefault();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<OrderDCOD>(sql).FirstOrDefault();
             }, OrderBomServicesMethod.GetOrderOneNumberSerial, orderId);
         }
                 
@@ -176,8 +173,7 @@ namespace Lorvomex.MF.Reports.Services
 
                 // The same reservation id fills all three placeholders, once for the planned
                 // quantity and twice for the delivery filters.
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomItemDCOD>(sql) ?? new List<BomItemDCOD>();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomItemDCOD>(sql) ?? new List<BomItemDCOD>();
             }, OrderBomServicesMethod.GetBomInfoBySerialNumberId, numberserialId);
         }
 
@@ -229,8 +225,7 @@ namespace Lorvomex.MF.Reports.Services
 
                 // The format call passes two arguments for {0} and {1}. Adding a {2} to the text
                 // without adding an argument would make string.Format throw.
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomItemToReturn>(sql) ?? new List<BomItemToReturn>();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomItemToReturn>(sql) ?? new List<BomItemToReturn>();
             }, OrderBomServicesMethod.GetBomInfoToReturnBySerialNumberId, numberserialId);
         }
 
@@ -287,8 +282,7 @@ namespace Lorvomex.MF.Reports.Services
                 // because the reservation sum filters on item before warehouse. Swapping the
                 // arguments would make the query sum reservations for the wrong item and
                 // warehouse.
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomDelivery>(sql) ?? new List<BomDelivery>();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQuery<BomDelivery>(sql) ?? new List<BomDelivery>();
             }, OrderBomServicesMethod.GetDeliveryInfoBySiteIdAndItemId, siteId, itemId);
         }
 
@@ -303,8 +297,7 @@ namespace Lorvomex.MF.Reports.Services
                            (select top 1 o.ReceiptID from mf.ProductionOrder o where o.ID={0})
                            and rb.ItemID={1}", orderId, itemId);
 
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQueryStruct<decimal>(sql).FirstOrDefault();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQueryStruct<decimal>(sql).FirstOrDefault();
             }, OrderBomServicesMethod.GetItemQtyFromRecipeBom, itemId,orderId);
         }
 
@@ -325,8 +318,7 @@ namespace Lorvomex.MF.Reports.Services
                            and (UPPER(t.kod) = UPPER('{1}') or UPPER(t.nazwa) = UPPER('{2}'))
                            ),-1) as int)", idOrder, escapedCodeOrNameBom, escapedCodeOrNameBom);
 
-                var dataBySqlQuery = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQueryStruct<int>(sql).FirstOrDefault();
-                return dataBySqlQuery;
+                return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString).GetDataBySqlQueryStruct<int>(sql).FirstOrDefault();
             }, OrderBomServicesMethod.FindBomByCodeOrName, codeOrNameBom,idOrder);
         }
 

@@ -248,9 +248,8 @@ namespace Lorvomex.MF.Reports.Services
                 () =>
                 {
                     using var context = new ProductionDbContext();
-                    var result = context.ProductionPanelSettings
+                    return context.ProductionPanelSettings
                         .FirstOrDefault(x => x.Name == definition);
-                    return result;
                 },
                 SettingsServiceMethod.GetPMFSetting,
                 definition);
@@ -263,9 +262,8 @@ namespace Lorvomex.MF.Reports.Services
                 () =>
                 {
                     using var context = new ProductionDbContext();
-                    var result = context.ProductionSysSettings
+                    return context.ProductionSysSettings
                         .FirstOrDefault(x => x.Key == definition);
-                    return result;
                 },
                 SettingsServiceMethod.GetProductionSetting,
                 definition);

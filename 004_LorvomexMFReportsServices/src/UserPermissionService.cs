@@ -21,11 +21,9 @@ namespace Lorvomex.MF.Reports.Services
                     var query = $"select top 1 cast({column} as bit) " +
                         $"from mf.ProductionWorkerPermissions p where p.WorkerId= {userId}  ";
 
-                    var ret = new SqlConnection(DatabaseConnectionSupplier.SAConnectionString)
+                    return new SqlConnection(DatabaseConnectionSupplier.SAConnectionString)
                                 .GetDataBySqlQueryStruct<bool>(query)
                             .FirstOrDefault();
-
-                    return ret;
                 },
                 UserPermissionServiceMethod.CheckPermission,
                 userId,
@@ -40,12 +38,10 @@ namespace Lorvomex.MF.Reports.Services
                 {
                     using (var ctx = new ProductionDbContext())
                     {
-                        var ret = ctx.ZZs
+                        return ctx.ZZs
                         .Any(c => c.Type == 101
                         && c.Id1 == inventoryId
                         && c.Id2 == userId);
-
-                        return ret;
                     }
                 },
                 UserPermissionServiceMethod.HasUserPermissionToInventory,

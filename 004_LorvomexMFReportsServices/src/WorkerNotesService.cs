@@ -20,10 +20,8 @@ namespace Lorvomex.MF.Reports.Services
                 () =>
                 {
                     using var productionDbContext = new ProductionDbContext();
-                    var ret = productionDbContext.ProductionNotes
+                    return productionDbContext.ProductionNotes
                         .ToList();
-
-                    return ret;
                 },
                 WorkerNotesServiceMethod.GetNotes);
 
@@ -32,12 +30,10 @@ namespace Lorvomex.MF.Reports.Services
                 () =>
                 {
                     using var productionDbContext = new ProductionDbContext();
-                    var ret = productionDbContext.ProductionNotesOperations
+                    return productionDbContext.ProductionNotesOperations
                         .Include(z => z.Notes)
                         .Include(z => z.Operation)
                         .ToList();
-
-                    return ret;
                 },
                 WorkerNotesServiceMethod.GetAllNotesOperation);
 

@@ -348,7 +348,7 @@ namespace Lorvomex.MF.Reports.Services
 
         /// <summary>
         /// Stored like a note picked from the list; the finished job held on the worker keeps the
-        /// text as CommentsV2.
+        /// text as LastNote.
         /// </summary>
         public bool AddNote(string note)
             => Executor.ExecuteMethod(
@@ -363,7 +363,7 @@ namespace Lorvomex.MF.Reports.Services
                     if (startedJob.FinishedJob != null)
                     {
                         startedJob.FinishedJob.Comments += note + "\n\r" + "\n";
-                        startedJob.FinishedJob.CommentsV2 = note;
+                        startedJob.FinishedJob.LastNote = note;
                     }
 
                     return true;

@@ -35,6 +35,6 @@ namespace Lorvomex.MF.Reports.Models.Operation
         /// <summary>
         /// The note last typed on the keyboard for this job in this session; not stored apart.
         /// </summary>
-        public string CommentsV2 { get; set; }
+        public string LastNote { get; set; }
     }
 }

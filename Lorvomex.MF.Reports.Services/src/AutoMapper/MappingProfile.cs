@@ -70,7 +70,7 @@ namespace Lorvomex.MF.Reports.Services.AutoMapper
             CreateMap<ProductionOrderStartedJob, StartedJob>();
             CreateMap<ProductionOrderJob, FinishedJob>()
                 .ForMember(x => x.OperationName, o => o.MapFrom(s => s.OrderOperation.ProductionOperation.OperationName))
-                .ForMember(x => x.CommentsV2, o => o.Ignore());
+                .ForMember(x => x.LastNote, o => o.Ignore());
 
             CreateMap<ProductionOrderTrash, Trash>()
                 .ForMember(x => x.ItemId, o => o.MapFrom(s => s.Product.HMID))

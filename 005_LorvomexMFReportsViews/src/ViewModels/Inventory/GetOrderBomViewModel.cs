@@ -186,12 +186,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 }
                 if (readCheckIncomDocExists)
                 {
-                    var checkIssueDocIncomDocExists = _orderService.CheckIncomDocExists(OrderRepository.SelectedOrder.ID);
+                    var checkIncomDocResult = _orderService.CheckIncomDocExists(OrderRepository.SelectedOrder.ID);
                     // Item1 true means finishing is blocked, and Item2 carries the text to show
                     // the user.
-                    if (checkIssueDocIncomDocExists.Item1)
+                    if (checkIncomDocResult.Item1)
                     {
-                        _dialogService.ShowMessage(checkIssueDocIncomDocExists.Item2);
+                        _dialogService.ShowMessage(checkIncomDocResult.Item2);
                         return;
                     }
                 }
@@ -204,10 +204,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 }
                 if (readCheckFinishedStartedJob)
                 {
-                    var checkIssueDocIncomDocExists = _orderService.CheckFinishedStartedJobExist(OrderRepository.SelectedOrder.ID);
-                    if (checkIssueDocIncomDocExists.Item1)
+                    var finishedStartedJobResult = _orderService.CheckFinishedStartedJobExist(OrderRepository.SelectedOrder.ID);
+                    if (finishedStartedJobResult.Item1)
                     {
-                        _dialogService.ShowMessage(checkIssueDocIncomDocExists.Item2);
+                        _dialogService.ShowMessage(finishedStartedJobResult.Item2);
                         return;
                     }
                 }

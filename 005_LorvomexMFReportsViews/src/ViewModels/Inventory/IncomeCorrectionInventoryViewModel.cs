@@ -167,7 +167,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             shellViewModel.IsLogoutEnabled = false;
 
             var result = await Task.Run(() =>
-                (Tuple<FeedbackMessage, List<object>>)BomService.MakeInventoryDocument(new MakeInventoryDocumentParam(StockDocKind.InventoryIncomeCorrection, _incomeQuantity, SelectedDocument)));
+                BomService.MakeInventoryDocument(new MakeInventoryDocumentParam(StockDocKind.InventoryIncomeCorrection, _incomeQuantity, SelectedDocument)));
 
             shellViewModel.NaviagtionButtonsEnabled = true;
             shellViewModel.IsLogoutEnabled = true;

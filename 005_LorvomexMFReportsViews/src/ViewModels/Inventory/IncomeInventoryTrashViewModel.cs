@@ -197,7 +197,7 @@ public class IncomeInventoryTrashViewModel : ObservableObject
 
         // The document is issued off the UI thread so the progress bar stays responsive. The cast
         // assumes the service returns a tuple of feedback and document info.
-        var result = await Task.Run(() => (Tuple<FeedbackMessage, List<object>>)_bomService.MakeInventoryDocument(param));
+        var result = await Task.Run(() => _bomService.MakeInventoryDocument(param));
 
         shell.NaviagtionButtonsEnabled = true;
         shell.IsLogoutEnabled = true;
@@ -238,19 +238,19 @@ public class IncomeInventoryTrashViewModel : ObservableObject
                 return;
             }
 
-            var orderProduction = new List<SelectionItem>();
+            var trashItems = new List<SelectionItem>();
             foreach (var orderTrash in Trashes)
             {
                 // G29 prints decimals without trailing zeros, e.g. 5.500 shows as 5.5.
                 var item = new SelectionItem($"{LanguageManager.CommonManager.Code}: {orderTrash.ItemCode}\n{LanguageManager.CommonManager.Name}: {orderTrash.ItemName}\n{LanguageManager.CommonManager.PlannedQuantityToProduce}: {orderTrash.QTYPlanned:G29}\n{LanguageManager.CommonManager.QuantityAccepted}: {orderTrash.IncomeQuantity:G29}",
                     orderTrash, SelectedTrash != null && orderTrash.Id == SelectedTrash.Id);
-                orderProduction.Add(item);
+                trashItems.Add(item);
             }
 
             // The selection view is told to return to the inventory-trash view.
             var param = new SelectionParam(_ => _views.InventoryTrash)
             {
-                ItemSource = orderProduction
+                ItemSource = trashItems
             };
             if (await _navigationService.ShowSelectionView<Trash>(param, true, true) is Trash selectedTrash)
             {

@@ -162,8 +162,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 // DCOD chowany jest do normalnego widoku przyjęcia wyrobu gotowego
                 if (OrderRepository.SelectedOrder.Traceability || OrderRepository.SelectedOrder.ReservationOfOrderDeliveryNumber)
                 {
-                    var view = Ioc.Default.GetRequiredService<IncomeChoiceSnViewModel>();
-                    view.IsCorrectionView = false;
+                    var incomeChoiceViewModel = Ioc.Default.GetRequiredService<IncomeChoiceSnViewModel>();
+                    incomeChoiceViewModel.IsCorrectionView = false;
                     _navigationService.SetViewCommand.Execute("IncomeChoiceSnView");
                     return;
                 }
@@ -328,7 +328,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             // The document is created off the UI thread; navigation and logout stay disabled until
             // it returns so the operator cannot leave the screen mid-issue.
             Tuple<FeedbackMessage, List<object>> result = await Task.Run(() =>
-                (Tuple<FeedbackMessage, List<object>>)BomService.MakeInventoryDocument(makeInventoryDocumentParam));
+                BomService.MakeInventoryDocument(makeInventoryDocumentParam));
 
             shellViewModel.NaviagtionButtonsEnabled = true;
             shellViewModel.IsLogoutEnabled = true;
@@ -385,11 +385,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
             if (selectionItemResult != null)
             {
-                Site selectedSite = default(Site);
-                Site selectionItemSite = selectionItemResult;
-                selectedSite = selectionItemSite;
                 // The choice is only stored here and takes effect the next time Loaded runs.
-                _selectedSite = selectedSite;
+                _selectedSite = selectionItemResult;
             }
         }
 
@@ -578,22 +575,22 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
             if (param is ImagePrinterOption imagePrinterOption)
             {
-                ((PrintToolBase)imagePrinterOption.Report).Print(((PrinterOption)imagePrinterOption).Printer);
+                imagePrinterOption.Report.Print(imagePrinterOption.Printer);
                 _navigationService.SelectedView = _views.Documentation;
             }
             else if (param is PdfPrinterOption pdfPrinterOption)
             {
-                pdfPrinterOption.PdfViewer.Print(new PdfPrinterSettings(new PrinterSettings { PrinterName = ((PrinterOption)pdfPrinterOption).Printer }));
+                pdfPrinterOption.PdfViewer.Print(new PdfPrinterSettings(new PrinterSettings { PrinterName = pdfPrinterOption.Printer }));
                 _navigationService.SelectedView = _views.Documentation;
             }
             else if (param is XlsPrinterOption xlsPrinterOption)
             {
-                xlsPrinterOption.SpreadsheetControl.Print(new PrinterSettings { PrinterName = ((PrinterOption)xlsPrinterOption).Printer });
+                xlsPrinterOption.SpreadsheetControl.Print(new PrinterSettings { PrinterName = xlsPrinterOption.Printer });
                 _navigationService.SelectedView = _views.Documentation;
             }
             else if (param is DocPrinterOption docPrinterOption)
             {
-                docPrinterOption.RichEditControl.Print(new PrinterSettings { PrinterName = ((PrinterOption)docPrinterOption).Printer });
+                docPrinterOption.RichEditControl.Print(new PrinterSettings { PrinterName = docPrinterOption.Printer });
                 _navigationService.SelectedView = _views.Documentation;
             }
             else
@@ -611,7 +608,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     printerOption.RepxItem.XtraReport.LoadLayout(ms);
                 }
 
-                reportPrintTool.Print(((PrinterOption)printerOption).Printer);
+                reportPrintTool.Print(printerOption.Printer);
             }
         }
 

@@ -93,7 +93,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
             ShowNumericKeyBoardCommand = new RelayCommand<object>(x => { _numericKeyboardServices.Show(x); });
             FillQuantitiesCommand = new RelayCommand(FillQuantities);
             RefreshCommand = new RelayCommand(RefreshView);
-            InventoryButtonCommand = new RelayCommand(InventoryStateButtonPressedAsync);
+            InventoryButtonCommand = new RelayCommand(InventoryStateButtonPressed);
             SelectInventoryCommand = new RelayCommand<object>(SelectInventory);
             AddQtyCommand = new RelayCommand<object>(AddQty);
             MinusQtyCommand = new RelayCommand<object>(MinusQty);
@@ -283,7 +283,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                 shellViewModel.IsLogoutEnabled = false;
                 Tuple<FeedbackMessage, List<object>> result =
 
-                    await Task.Run(() => (Tuple<FeedbackMessage, List<object>>)BomService.MakeInventoryDocument(new MakeInventoryDocumentParam(this.BomItems
+                    await Task.Run(() => BomService.MakeInventoryDocument(new MakeInventoryDocumentParam(this.BomItems
                             ,StockDocKind.InventoryCorrect
                             ,_documentsToCorrection)));
 
@@ -308,7 +308,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         /// Toggles between the BOM item list and the stock location list of the selected item; the
         /// user needs the IssueInventoryChange permission.
         /// </summary>
-        private void InventoryStateButtonPressedAsync()
+        private void InventoryStateButtonPressed()
         {
             if (!_userRepository.IsPermitted<bool>(permission => permission.IssueInventoryChange))
             {
@@ -332,8 +332,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
                 if (SelectedItem != null)
                 {
-                    foreach (var sibelement in SelectedItem.InventoryStates.Where(x => x.IsSelected))
-                        sibelement.IsSelected = false;
+                    foreach (var inventoryState in SelectedItem.InventoryStates.Where(x => x.IsSelected))
+                        inventoryState.IsSelected = false;
                 }
             }
             else if (ViewState != InventoryIssueViewState.First)
@@ -351,8 +351,8 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     CurrentPage = 1;
                     ItemPerPage = ViewManger.ItemsPerPage;
                     ViewState = InventoryIssueViewState.First;
-                    foreach (var sibelement in SelectedItem.InventoryStates.Where(x => x.IsSelected))
-                        sibelement.IsSelected = false;
+                    foreach (var inventoryState in SelectedItem.InventoryStates.Where(x => x.IsSelected))
+                        inventoryState.IsSelected = false;
                 }
                 
             }
@@ -383,7 +383,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                     }
                     BomRepository.SetInventory(SelectedItem, inventoryState);
                     BomRepository.GetDeliveries(SelectedItem, inventoryState.InventoryID);
-                    InventoryStateButtonPressedAsync();
+                    InventoryStateButtonPressed();
                 }
             }
         }

@@ -49,7 +49,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
         private readonly ISettingsService _settingsService;
 
         private IViewManager _viewManger;
-        private InventoryIssueViewState _isInventoryStateMode;
+        private InventoryIssueViewState _inventoryIssueViewState;
         private Visibility _pageNextItem;
         private Visibility _progressBarVisibility;
         private string _progressBarText;
@@ -863,7 +863,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
                         {
                             // Subtracting never takes an item below zero: a result of zero or less
                             // sets it to 0.
-                            if (Convert.ToDouble(item.QuantityToRelease) -
+                            if (item.QuantityToRelease -
                                 Convert.ToDouble(item.UnitQTY * (decimal) numberOfSet) <= 0)
                             {
                                 item.QuantityToRelease = 0;
@@ -1112,10 +1112,10 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Inventory
 
         public InventoryIssueViewState InventoryIssueViewState
         {
-            get => _isInventoryStateMode;
+            get => _inventoryIssueViewState;
             set
             {
-                _isInventoryStateMode = value;
+                _inventoryIssueViewState = value;
                 OnPropertyChanged("InventoryIssueViewState");
             }
         }

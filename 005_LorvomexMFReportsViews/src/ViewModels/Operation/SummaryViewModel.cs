@@ -75,7 +75,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                     LabelText = $"{LanguageManager.CommonManager.EnterTheTextOfTheNote}:",
                     YesButtonText = LanguageManager.CommonManager.Accept ?? "",
                     NoButtonText = LanguageManager.CommonManager.Cancel ?? "",
-                    Text = job?.CommentsV2,
+                    Text = job?.LastNote,
                     TextLength = 200,
                     Resolution = Resolution.Resolution16_9,
                     LabelVisibility = Visibility.Visible

@@ -42,7 +42,6 @@ public class IncomeDocumentToCorrectSelectionViewModel : PageViewModelBase
 
     private async Task Loaded()
     {
-        var result = new ObservableCollection<InventoryDocumentDTO>();
         // Keeps documents with no corrected quantity yet or a positive one; fully corrected
         // documents (0 or less) are dropped.
         var filterInventoryDocuments = BomService.GetIncomeDocumentForCorrection(OrderRepository.SelectedOrder.ID)
@@ -51,8 +50,7 @@ public class IncomeDocumentToCorrectSelectionViewModel : PageViewModelBase
         // the filter is applied to the values held before this call.
         BomService.GetQuantityAfterCorrection(filterInventoryDocuments);
 
-        result = new ObservableCollection<InventoryDocumentDTO>(filterInventoryDocuments);
-        ViewList.Source = result;
+        ViewList.Source = new ObservableCollection<InventoryDocumentDTO>(filterInventoryDocuments);
         CurrentPage = 1;
         ItemPerPage = 14;
         // Page count comes from the filtered list, so it matches what ViewList shows.

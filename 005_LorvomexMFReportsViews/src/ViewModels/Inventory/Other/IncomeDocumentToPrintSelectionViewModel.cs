@@ -194,21 +194,21 @@ public class IncomeDocumentToPrintSelectionViewModel : PageViewModelBase
     {
         var (enableSerialNumbers, enableLotNumbers) = _productLabelPrintingService.GetInfoAboutProduct(orderId);
 
-        var enableSerialNumbersId = 0;
+        var typeSerialNumbers = 0;
 
         if (!enableSerialNumbers && !enableLotNumbers)
         {
-            enableSerialNumbersId = 0;
+            typeSerialNumbers = 0;
         }
         if (enableSerialNumbers && !enableLotNumbers)
         {
-            enableSerialNumbersId = 1;
+            typeSerialNumbers = 1;
         }
         if (!enableSerialNumbers && enableLotNumbers)
         {
-            enableSerialNumbersId = 2;
+            typeSerialNumbers = 2;
         }
 
-        return enableSerialNumbersId;
+        return typeSerialNumbers;
     }
 }

@@ -226,12 +226,12 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 e.Accepted = true;
                 return;
             }
-            if (e.Item is not NumberSerial type) 
+            if (e.Item is not NumberSerial numberSerial) 
             {
                 e.Accepted = true;
                 return;
             }
-            if (type.Number.ToUpper().Contains(ChangeTextSearch.ToUpper()))
+            if (numberSerial.Number.ToUpper().Contains(ChangeTextSearch.ToUpper()))
             {
                 e.Accepted = true;
                 return;

@@ -265,14 +265,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 };
 
                 // ifLotSize
-                var blockConsumptionOfMoreThenPlannedForLotSize = _settingsService.GetProductionSetting(Defs.ParametersBlockIncomeOfMoreThanPlannedForLotSize);
+                var blockIncomeOfMoreThanPlannedForLotSize = _settingsService.GetProductionSetting(Defs.ParametersBlockIncomeOfMoreThanPlannedForLotSize);
                 var compareIncomeQtyWithPlannedQty = _settingsService.GetProductionSetting(Defs.ParametersCompareIncomeQuantityWithPlannedQuantity);
 
-                var blockConsumptionOfMoreThenPlannedForLotSizeValue = false;
+                var blockIncomeOfMoreThanPlannedForLotSizeValue = false;
                 // Settings count as enabled only when their value is exactly "1"; a missing
                 // setting or any other value leaves the check off.
-                if (blockConsumptionOfMoreThenPlannedForLotSize?.Value == "1")
-                    blockConsumptionOfMoreThenPlannedForLotSizeValue = true;
+                if (blockIncomeOfMoreThanPlannedForLotSize?.Value == "1")
+                    blockIncomeOfMoreThanPlannedForLotSizeValue = true;
 
                 var compareIncomeQtyWithPlannedQtyValue = false;
                 if (compareIncomeQtyWithPlannedQty?.Value == "1")
@@ -281,7 +281,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 // The lot limit applies only when the setting is on and the selected order uses
                 // lot numbers. With 10 planned for the lot and 8 made, receiving 3 gives 11 and is
                 // rejected.
-                if (blockConsumptionOfMoreThenPlannedForLotSizeValue && _orderRepository.SelectedOrder?.EnableLotNumbers == true)
+                if (blockIncomeOfMoreThanPlannedForLotSizeValue && _orderRepository.SelectedOrder?.EnableLotNumbers == true)
                 {
                     decimal qty = _orderBomServices.GetInfoNumberSerial(NumberSerial.IdNumber)?.QtyMaked ?? Decimal.Zero;
                     if (qty + quantityToMake > NumberSerial.QtyPlanned)
@@ -343,9 +343,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         /// </summary>
         public async void QuickPrintProductLabel(int idDocument)
         {
-            var isPrinterGrupSet = _settingsService.GetSettingAskForProductLabelPrint();
+            var askForProductLabelPrint = _settingsService.GetSettingAskForProductLabelPrint();
             // Returns without asking when the setting for asking about product labels is off.
-            if (!isPrinterGrupSet) return;
+            if (!askForProductLabelPrint) return;
 
             var dialog = _dialogService.ShowDialog(
                 new DialogParams()

@@ -370,9 +370,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         {
             if (arg is not null
                 && arg is string qtyString
-                && decimal.TryParse(qtyString, out decimal qty1)
+                && decimal.TryParse(qtyString, out decimal remainingQty)
                 && BomItemCollection.Source is IEnumerable<BomItemToReturn> bomItemCollection
-                && qty1 > decimal.Zero)
+                && remainingQty > decimal.Zero)
             {
                 BomItemToReturn bomFromView = bomItemCollection.FirstOrDefault(x => x.IsSelected);
                 if (bomFromView is not null && SelectedDocument is not null && bomFromView.QtyCollected > decimal.Zero)
@@ -382,28 +382,28 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     // nothing is added.
                     if (SelectedDocument.QtyCollected == decimal.Zero)
                     {
-                        DeliveryToReturn deliveryDoc1 = (BomSiteCollection.Source as IEnumerable<DeliveryToReturn>).FirstOrDefault(x => x.QtyCollected > decimal.Zero);
-                        if (deliveryDoc1 is not null)
+                        DeliveryToReturn deliveryWithStock = (BomSiteCollection.Source as IEnumerable<DeliveryToReturn>).FirstOrDefault(x => x.QtyCollected > decimal.Zero);
+                        if (deliveryWithStock is not null)
                         {
-                            SetSelectBomSite(deliveryDoc1);
-                            AddUnitQTY($"{qty1}");
+                            SetSelectBomSite(deliveryWithStock);
+                            AddUnitQTY($"{remainingQty}");
                         }
                         return;
                     }
                     // The request is capped at the line's collected amount, so the return amount
                     // never goes above what was issued.
-                    if (qty1 > bomFromView.QtyCollected) qty1 = bomFromView.QtyCollected;
+                    if (remainingQty > bomFromView.QtyCollected) remainingQty = bomFromView.QtyCollected;
 
                     decimal qty = 0m;
-                    if (qty1 > SelectedDocument.QtyCollected)
+                    if (remainingQty > SelectedDocument.QtyCollected)
                     {
                         qty = SelectedDocument.QtyCollected;
-                        qty1 -= qty;
+                        remainingQty -= qty;
                     }
                     else
                     {
-                        qty = qty1;
-                        qty1 = 0m;
+                        qty = remainingQty;
+                        remainingQty = 0m;
                     }
 
                     bomFromView.QtyCollected -= qty;
@@ -436,7 +436,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 // A remainder is left only when the selected delivery ran out. The recursive call
                 // then moves on to another delivery through the empty-delivery branch above, and
                 // stops when the line or every delivery is used up.
-                if (qty1 > decimal.Zero && bomFromView is not null && SelectedDocument is not null && bomFromView.QtyCollected > decimal.Zero) AddUnitQTY($"{qty1}");
+                if (remainingQty > decimal.Zero && bomFromView is not null && SelectedDocument is not null && bomFromView.QtyCollected > decimal.Zero) AddUnitQTY($"{remainingQty}");
             }
         }
 
@@ -448,15 +448,15 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         {
             if (arg is not null
                 && arg is string qtyString
-                && decimal.TryParse(qtyString, out decimal qty1)
+                && decimal.TryParse(qtyString, out decimal remainingQty)
                 && BomItemCollection.Source is IEnumerable<BomItemToReturn> bomItemCollection
-                && qty1 > decimal.Zero)
+                && remainingQty > decimal.Zero)
             {
                 BomItemToReturn bomFromView = bomItemCollection.FirstOrDefault(x => x.IsSelected);
                 if (bomFromView is not null && SelectedDocument is not null && bomFromView.QtyToReturn != decimal.Zero)
                 {
                     decimal allDocumentQty = ItemsToDocument.Where(x => x.IdItem == bomFromView.ItemId && x.Qty > decimal.Zero).Sum(x => x.Qty);
-                    if (qty1 > allDocumentQty) qty1 = allDocumentQty;
+                    if (remainingQty > allDocumentQty) remainingQty = allDocumentQty;
 
                     // Entries are walked newest first, with those of the selected delivery
                     // position moved to the front. This way the delivery the user is looking at is
@@ -473,18 +473,18 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
                     foreach (InfoToDocumentCorrection infoDocument in infoDocuments)
                     {
-                        if (qty1 > decimal.Zero)
+                        if (remainingQty > decimal.Zero)
                         {
                             decimal qty = 0m;
-                            if (infoDocument.Qty < qty1)
+                            if (infoDocument.Qty < remainingQty)
                             {
                                 qty = infoDocument.Qty;
-                                qty1 -= infoDocument.Qty;
+                                remainingQty -= infoDocument.Qty;
                             }
                             else
                             {
-                                qty = qty1;
-                                qty1 = 0m;
+                                qty = remainingQty;
+                                remainingQty = 0m;
                             }
 
                             infoDocument.Qty -= qty;
@@ -516,14 +516,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             }
             else if (NumberSerial != null)
             {
-                string dateString = string.Empty;
+                string description = string.Empty;
 
                 bool buffer = _settingsService.CanDocBuffor(Defs.SETTINGS_MANUFACTURE_ISSUECORRECTIONTOBUFOR);
 
-                // The before-create handler can change the pending items and pass back a date
-                // string by ref. That string is handed on to document creation.
-                BeforeCreateDocumentDelegate?.Invoke(ItemsToDocument, ref dateString);
-                Tuple<bool, List<int>> resultQuery = _documentService.CreateIssueDocumentCorrectionForSN(ItemsToDocument, NumberSerial.IdNumber, dateString, buffer);
+                // The before-create handler can change the pending items and pass back a
+                // description by ref. That string is handed on to document creation.
+                BeforeCreateDocumentDelegate?.Invoke(ItemsToDocument, ref description);
+                Tuple<bool, List<int>> resultQuery = _documentService.CreateIssueDocumentCorrectionForSN(ItemsToDocument, NumberSerial.IdNumber, description, buffer);
                 if (resultQuery.Item1)
                 {
                     AfterCreateDocumentDelegate?.Invoke(resultQuery.Item2);

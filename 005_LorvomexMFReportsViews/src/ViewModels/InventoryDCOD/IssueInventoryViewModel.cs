@@ -386,7 +386,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
         private void ChangeColumnCount(object arg)
         {
-            if (arg is string arg2 && int.TryParse(arg2, out var result))
+            if (arg is string columnCountText && int.TryParse(columnCountText, out var result))
             {
                 WidthItemInList = CalcWidth(View.GridItem.ActualWidth, result);
             }
@@ -394,15 +394,15 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
         private void ChangeAreaView(object arg)
         {
-            if (arg is string arg2)
+            if (arg is string areaName)
             {
-                if (arg2 == "Inventory")
+                if (areaName == "Inventory")
                 {
                     IsInventoryAreaActive = true;
                     IsDeliveryAreaActive = false;
                 }
 
-                if (arg2 == "Delivery")
+                if (areaName == "Delivery")
                 {
                     IsInventoryAreaActive = false;
                     IsDeliveryAreaActive = true;
@@ -531,7 +531,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         /// </summary>
         private void AddUnitQTY(object arg)
         {
-            if (arg is string arg2 && decimal.TryParse(arg2.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
+            if (arg is string qtyText && decimal.TryParse(qtyText.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
             {
                 var bomFromView = bomCollection.FirstOrDefault(x => x.IsSelected);
 
@@ -600,11 +600,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             }
 
             // The totals are recalculated on every call, even when the guards above took nothing.
-            if (BomDeliveryCollection.Source is IEnumerable<BomDelivery> bomSites)
+            if (BomDeliveryCollection.Source is IEnumerable<BomDelivery> deliveryCollection)
             {
-                if(bomSites != null && bomSites.Count() > 0)
+                if(deliveryCollection != null && deliveryCollection.Count() > 0)
                 {
-                    SumQTYDelivery = bomSites.Sum(x => x.Qty);
+                    SumQTYDelivery = deliveryCollection.Sum(x => x.Qty);
                 }
             }
 
@@ -629,7 +629,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         /// </summary>
         private void MinusUnitQTY(object arg)
         {
-            if (arg is string arg2 && decimal.TryParse(arg2, out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
+            if (arg is string qtyText && decimal.TryParse(qtyText, out var result) && BomItemCollection.Source is IEnumerable<BomItemDCOD> bomCollection && result > 0)
             {
                 var bomFromView = bomCollection.FirstOrDefault(x => x.IsSelected);
 
@@ -705,11 +705,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 }
             }
 
-            if (BomDeliveryCollection.Source is IEnumerable<BomDelivery> bomSites)
+            if (BomDeliveryCollection.Source is IEnumerable<BomDelivery> deliveryCollection)
             {
-                if (bomSites != null && bomSites.Count() > 0)
+                if (deliveryCollection != null && deliveryCollection.Count() > 0)
                 {
-                    SumQTYDelivery = bomSites.Sum(x => x.Qty);
+                    SumQTYDelivery = deliveryCollection.Sum(x => x.Qty);
                 }
             }
 
@@ -856,14 +856,14 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             }
             else if (NumberSerial != null)
             {
-                string fromLocationTo = "";
+                string description = "";
                 var isBuffer = _settingsService.CanDocBuffor(Common.Defs.SETTINGS_MANUFACTURE_ISSUETOBUFOR);
 
-                // The hook gets the basket and may set the source location through the ref
-                // argument before the document is created.
-                BeforeCreateDocumentDelegate?.Invoke(ItemsToDocument, ref fromLocationTo);
+                // The hook gets the basket and may set the document's description through the
+                // ref argument before the document is created.
+                BeforeCreateDocumentDelegate?.Invoke(ItemsToDocument, ref description);
 
-                var status = _documentService.CreateIssueDocumentForSN(ItemsToDocument, NumberSerial.IdNumber, fromLocationTo, isBuffer);
+                var status = _documentService.CreateIssueDocumentForSN(ItemsToDocument, NumberSerial.IdNumber, description, isBuffer);
 
                 // Item1 reports success and Item2 is passed to the after-hook.
                 if(status.Item1)
@@ -894,7 +894,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                 _numericKeyboardServices.Close();
             }
 
-            var scannerWindow = new PreviewIssueInventoryDocumentView
+            var previewWindow = new PreviewIssueInventoryDocumentView
             {
                 Width = View.ActualWidth - 200,
                 Height = View.ActualHeight - 100
@@ -906,7 +906,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
             viewModel.ItemsToDocument = ItemsToDocument;
             viewModel.TextHeaderInfo = "Dla numeru: " + NumberSerial.Number + " lista surowców dla których dokonujesz pobrania";
 
-            var result = scannerWindow.ShowDialog();
+            var result = previewWindow.ShowDialog();
 
             // Quantities are refreshed even when the preview is cancelled, because the preview may
             // have changed the basket.
@@ -1151,9 +1151,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         private void GetDataFromApi()
         {
             BomItemCollection.Source = _orderBomServices.GetBomInfoBySerialNumberId(NumberSerial.IdNumber).ToObservableCollection();
-            var firstItemDesc = (BomItemCollection.Source as IEnumerable<BomItemDCOD>).FirstOrDefault();
-
-            SetSelectBomItem(firstItemDesc);
+            SetSelectBomItem((BomItemCollection.Source as IEnumerable<BomItemDCOD>).FirstOrDefault());
         }
 
         /// <summary>
@@ -1206,8 +1204,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     // ones.
                     BomSiteCollection.Source = siteList.OrderBy(x => x.IsAvailable).ToList().ToObservableCollection();
 
-                    var arg2 = siteFromBom as object;
-                    SetSelectBomSite(arg2);
+                    SetSelectBomSite(siteFromBom);
                 }
             }
         }
@@ -1257,8 +1254,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
                     BomSiteCollection.Source = siteList.OrderBy(x => x.IsAvailable).ToList().ToObservableCollection();
                   
-                    var arg2 = siteFromBom as object;
-                    SetSelectBomSite(arg2);
+                    SetSelectBomSite(siteFromBom);
                 }
             }
         }
@@ -1293,8 +1289,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                             .Sum(x => x.Qty);
                     }
 
-                    var arg2 = (BomDeliveryCollection.Source as IEnumerable<BomDelivery>).FirstOrDefault() as object;
-                    SetSelectBomDelivery(arg2);
+                    SetSelectBomDelivery((BomDeliveryCollection.Source as IEnumerable<BomDelivery>).FirstOrDefault());
                 }
             }
         }

@@ -253,13 +253,13 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
         {
             if (arg != null)
             {
-                var keardegs = arg as KeyEventArgs;
+                var keyArgs = arg as KeyEventArgs;
                 // Only the Return key acts, and only when the search text is not empty. The text
                 // is copied before the field is cleared.
-                if (keardegs != null && !string.IsNullOrEmpty(ChangeTextSearch) && ChangeTextSearch.Length > 0)
+                if (keyArgs != null && !string.IsNullOrEmpty(ChangeTextSearch) && ChangeTextSearch.Length > 0)
                 {
 
-                    if (keardegs.Key == Key.Return)
+                    if (keyArgs.Key == Key.Return)
                     {
                         var fecthCode = ChangeTextSearch;
                         ClearSerachFiled();
@@ -428,8 +428,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
                     // and adds the whole amount to the cart. The planned minus collected remainder
                     // is clamped at 0. For example, 10 planned and 7 collected gives 3.
                     QtyToRelease = 0.0m;
-                    decimal qty = (Bom.QtyPlanned - Bom.QtyCollected) < 0 ? 0.0m : (Bom.QtyPlanned - Bom.QtyCollected);
-                    QtyToRelease = qty;
+                    QtyToRelease = (Bom.QtyPlanned - Bom.QtyCollected) < 0 ? 0.0m : (Bom.QtyPlanned - Bom.QtyCollected);
                 }
                 else
                 { Step1.IsOk = false;

@@ -126,22 +126,22 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD
 
                     if (str == "InventoryIssueView")
                     {
-                        IssueInventoryViewModel incomeInventoryViewModel = Ioc.Default.GetRequiredService<IssueInventoryViewModel>();
-                        incomeInventoryViewModel.NumberSerial = NumberSerial;
+                        IssueInventoryViewModel issueInventoryViewModel = Ioc.Default.GetRequiredService<IssueInventoryViewModel>();
+                        issueInventoryViewModel.NumberSerial = NumberSerial;
                         _navigationService.SetViewCommand.Execute("IssueInventoryView");
                     }
 
                     if (str == "IssueCorrectionView")
                     {
-                        IssueCorrectionInventoryViewModel incomeInventoryViewModel = Ioc.Default.GetRequiredService<IssueCorrectionInventoryViewModel>();
-                        incomeInventoryViewModel.NumberSerial = NumberSerial;
+                        IssueCorrectionInventoryViewModel issueCorrectionInventoryViewModel = Ioc.Default.GetRequiredService<IssueCorrectionInventoryViewModel>();
+                        issueCorrectionInventoryViewModel.NumberSerial = NumberSerial;
                         _navigationService.SetViewCommand.Execute("IssueCorrectionInventoryView");
                     }
 
                     if (str == "InventoryIncomeCorrectionView")
                     {
-                        IncomeCorrectionInventoryViewModel incomeInventoryViewModel = Ioc.Default.GetRequiredService<IncomeCorrectionInventoryViewModel>();
-                        incomeInventoryViewModel.NumberSerial = NumberSerial;
+                        IncomeCorrectionInventoryViewModel incomeCorrectionInventoryViewModel = Ioc.Default.GetRequiredService<IncomeCorrectionInventoryViewModel>();
+                        incomeCorrectionInventoryViewModel.NumberSerial = NumberSerial;
                         _navigationService.SetViewCommand.Execute("IncomeCorrectionInventoryView");
                     }
                 }

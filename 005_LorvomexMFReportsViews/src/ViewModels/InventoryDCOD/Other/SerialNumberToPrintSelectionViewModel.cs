@@ -94,8 +94,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.InventoryDCOD.Other
                     _dialogService.ShowMessage("Błąd łądowania danych");
                     return;
                 }
-                var resultObservableCollection = new ObservableCollection<NumberSerial>(numberSerials);
-                ViewList.Source = resultObservableCollection;
+                ViewList.Source = new ObservableCollection<NumberSerial>(numberSerials);
                 CurrentPage = 1;
                 // Page size must be set before TotalPages is computed from the item count.
                 ItemPerPage = 14;

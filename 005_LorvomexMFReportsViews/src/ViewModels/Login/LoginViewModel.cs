@@ -188,7 +188,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Login
             }
             Users = new ObservableCollection<User>(UserRepository.GetUsers());
             // Set to this colour on every change, before the background call below runs.
-            shellViewModel.IntegrationIconBackground = "#FF1E00";
+            shellViewModel.IntegrationIconBackground = ConnectorERP.IntegrationClosedColor;
             // Runs on a separate thread so the UI is not held up. It reads SelectedDatabase when
             // the thread runs, which may already differ from the value used above.
             Thread thread = new Thread(() =>

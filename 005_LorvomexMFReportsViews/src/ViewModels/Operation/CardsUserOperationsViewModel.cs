@@ -43,7 +43,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         public IUserRepository UserRepository { get; }
         public ILanguageManager LanguageManager { get; }
         public INumericKeyboardServices
-            NumericKeyboardViewModel { get; }
+            NumericKeyboardServices { get; }
 
         #endregion
 
@@ -69,11 +69,11 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 
         public CardsUserOperationsViewModel(IJobService jobService, IUserRepository userRepository, IOrderRepository orderRepository
             , INavigationService navigationService, IMachineCenterRepository machineCenterRepository, IOrderService orderService
-            , INumericKeyboardServices numericKeyboardViewModel, ILanguageManager languageManager, IDialogService dialogService)
+            , INumericKeyboardServices numericKeyboardServices, ILanguageManager languageManager, IDialogService dialogService)
         {
             _navigationService = navigationService;
             _orderRepository = orderRepository;
-            NumericKeyboardViewModel = numericKeyboardViewModel;
+            NumericKeyboardServices = numericKeyboardServices;
             LanguageManager = languageManager;
             _jobService = jobService;
             _machineCenterRepository = machineCenterRepository;
@@ -388,8 +388,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         {
             UserRepository.SelectedUser.UserOperations.Clear();
             var plannedJobs = _jobService.GetUserOperationListView(UserRepository.SelectedUser.ID);
-            var jobs = _jobService.FiltrOperations(plannedJobs);
-            return jobs;
+            return _jobService.FiltrOperations(plannedJobs);
         }
 
         /// <summary>

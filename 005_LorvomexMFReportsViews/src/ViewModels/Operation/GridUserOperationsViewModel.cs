@@ -62,7 +62,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         public ILanguageManager LanguageManager { get; }
 
         // Klawiatura.
-        public INumericKeyboardServices NumericKeyboardViewModel { get; }
+        public INumericKeyboardServices NumericKeyboardServices { get; }
 
         // Lista zadań.
         private ObservableCollection<OperationListView> _jobs = new ObservableCollection<OperationListView>();
@@ -74,7 +74,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             INavigationService navigationService,
             IMachineCenterRepository machineCenterRepository,
             IOrderService orderService,
-            INumericKeyboardServices numericKeyboardViewModel,
+            INumericKeyboardServices numericKeyboardServices,
             ILanguageManager languageManager,
             IDialogService dialogService
             )
@@ -82,7 +82,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             _navigationService = navigationService;
             _orderRepository = orderRepository;
 
-            NumericKeyboardViewModel = numericKeyboardViewModel;
+            NumericKeyboardServices = numericKeyboardServices;
             LanguageManager = languageManager;
             _jobService = jobService;
             _machineCenterRepository = machineCenterRepository;
@@ -295,10 +295,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                             _machineCenterRepository.SelectedMergedMachines = null;
                         }
 
-                        var orderStatusItem1 = _orderService.CheckOrderStatus(_orderRepository.SelectedOrder?.ID ?? -1).Item1;
                         // The work card opens only when CheckOrderStatus's first item is true;
                         // otherwise the list reloads with the operation still selected.
-                        if (orderStatusItem1)
+                        if (_orderService.CheckOrderStatus(_orderRepository.SelectedOrder?.ID ?? -1).Item1)
                         {
                             _orderRepository.SelectedOperation = jobFromDB.OrderOperation;
                             _navigationService.SetViewCommand.Execute("WorkCardView");

@@ -119,8 +119,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
                 shell.ExtraButtonOnTopBar.Visibility = Visibility.Hidden;
 
             //Check setting from settings service.
-            var checkSettingFromData = _settingsService.GetSettingHideGoodAndBadQuantityFields();
-            if (checkSettingFromData)
+            if (_settingsService.GetSettingHideGoodAndBadQuantityFields())
                 IsAvailableDataEntry = Visibility.Collapsed;
             else
                 IsAvailableDataEntry = Visibility.Visible;
@@ -242,8 +241,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
         /// </summary>
         private bool ValidatedQuantity()
         {
-            var checkSettingFromData = _settingsService.GetSettingRequireGoodOrBadQuantity();
-            if (checkSettingFromData)
+            if (_settingsService.GetSettingRequireGoodOrBadQuantity())
             {
                 var qtyMakedCanValidated = true;
                 var qtyRottenCanValidated = true;

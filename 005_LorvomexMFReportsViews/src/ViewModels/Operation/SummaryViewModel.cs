@@ -150,7 +150,6 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
 
         private async Task ShowNotesSelection()
         {
-            ProductionNotes nnote;
             var notes = new List<ProductionNotes>();
             // Notes tied to the selected operation come first; with no selected operation, or none
             // tied to it, the general list is used.
@@ -163,7 +162,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             // Each item shows the note text and carries the note object, which is what the
             // selection view returns.
             var selectionList = notes.Select(x => new SelectionItem(x.Note, x)).ToList();
-            var selectionParam = new SelectionParam(import => Application.Current.Resources["SummaryView"] as Common.Navigation.NavigationDataTemplate)
+            var selectionParam = new SelectionParam(_ => Application.Current.Resources["SummaryView"] as Common.Navigation.NavigationDataTemplate)
             {
                 FirstColumn = 1,
                 ItemSource = selectionList,
@@ -171,10 +170,9 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Operation
             };
             if (await _navigationService.ShowSelectionView<ProductionNotes>(selectionParam, true, true) is ProductionNotes selectionResult)
             {
-                nnote = selectionResult;
                 // A missing finished job is passed as -1; a false result only shows a message, and
                 // the selection view is still closed.
-                if (!_workerNotesService.AddNoteToFinishedJob(nnote, UserRepository.SelectedUser?.StartedJob?.FinishedJobId ?? -1))
+                if (!_workerNotesService.AddNoteToFinishedJob(selectionResult, UserRepository.SelectedUser?.StartedJob?.FinishedJobId ?? -1))
                     _dialogService.ShowMessage(LanguageManager.CommonManager.ProblemWithAddingNotes ?? "");
                 _navigationService.ReturnCommand.Execute(null);
             }

@@ -38,7 +38,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
         private readonly INumericKeyboardServices _numericKeyboardServices;
         private readonly IKeyboardServices _keyboardServices;
         private readonly IDialogService _dialogService;
-        private ICommand ScanCommand;
+        private ICommand _shellScanCommand;
 
         public SelectionViewModel(IShellViewModel shellViewModel, ISettingsService settingsService, IUserRepository userRepository,
             IJobService jobService, INumericKeyboardServices numericKeyboardServices, IKeyboardServices keyboardServices, IDialogService dialogService)
@@ -77,7 +77,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
         {
             // The shell's scan command is saved here so that UnLoaded can put it back after it has
             // been swapped for a no-op below.
-            ScanCommand = _shellViewModel.CodeScannedCommand;
+            _shellScanCommand = _shellViewModel.CodeScannedCommand;
             // The navigation lock applies only when notes are required, the items are production
             // notes and the started job has a nonzero spoiled quantity. The job is then re-read
             // from the job service, so the check uses the stored comment rather than the cached
@@ -127,7 +127,7 @@ namespace Lorvomex.MF.Reports.Views.ViewModels.Selection
             ReturnFunc?.Invoke(null);
             _shellViewModel.NaviagtionButtonsEnabled = true;
             _shellViewModel.IsLogoutEnabled = true;
-            _shellViewModel.CodeScannedCommand = ScanCommand;
+            _shellViewModel.CodeScannedCommand = _shellScanCommand;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ public class WorkCardViewModel : ObservableObject
         _jobService = jobService;
         LoadedCommand = new RelayCommand(Loaded);
         UnloadedCommand = new RelayCommand(Unloaded);
-        GetOperationCommand = new RelayCommand(CheckOperationState);
+        CheckOperationStateCommand = new RelayCommand(CheckOperationState);
         StartButtonCommand = new RelayCommand(StartButtonClicked);
         ClearMachineCommand = new RelayCommand(() =>
         {
@@ -84,7 +84,7 @@ public class WorkCardViewModel : ObservableObject
     public ICommand GoToOperationHistoryCommand { get; set; }
     public ICommand GoToOperationSelectionCommand { get; set; }
     public ICommand GoToMachineSelectionCommand { get; set; }
-    public ICommand GetOperationCommand { get; set; }
+    public ICommand CheckOperationStateCommand { get; set; }
     public ICommand GoToBomCommand { get; set; }
     public ICommand StartButtonCommand { get; set; }
     public IKeyboardServices KeyboardServices { get; }
@@ -177,9 +177,8 @@ public class WorkCardViewModel : ObservableObject
             {
                 // The format shows up to five decimals with no trailing zeros, so 12.5 stays
                 // "12.5" and 3 shows "3".
-                string selectedOperation = LanguageManager.CommonManager.Operation + ": " + OrderRepository.SelectedOperation.Operation.OperationName + "\n" +
-                                           LanguageManager.CommonManager.ProducedQuantity + ": " + string.Format("{0:0.#####}", OrderRepository.SelectedOperation.QTYProduced) + " / " + string.Format("{0:0.#####}", OrderRepository.SelectedOperation.QTYPlanned);
-                return selectedOperation;
+                return LanguageManager.CommonManager.Operation + ": " + OrderRepository.SelectedOperation.Operation.OperationName + "\n" +
+                       LanguageManager.CommonManager.ProducedQuantity + ": " + string.Format("{0:0.#####}", OrderRepository.SelectedOperation.QTYProduced) + " / " + string.Format("{0:0.#####}", OrderRepository.SelectedOperation.QTYPlanned);
             }
             else
             {

@@ -220,8 +220,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
 
                 if (sender is System.Windows.Controls.Image imageV)
                 {
-                    var doc = imageV.Tag;
-                    if (doc is DocumentBase documentBase)
+                    if (imageV.Tag is DocumentBase documentBase)
                     {
                         if (documentBase?.Picture != null)
                         {
@@ -260,14 +259,14 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
         /// <summary>
         /// Async void: failures cannot reach the caller, so the catch below reports them to the user.
         /// </summary>
-        private async static void PrintImage(DocumentationViewModel documentationViewModel1)
+        private async static void PrintImage(DocumentationViewModel documentationViewModel)
         {
             try
             {
                 // The report is built before the dialog, so an unreadable image throws here and
                 // only the error is shown. The tool is released once printing or the selection ends.
-                using var tool = PrepareImageToPrint(documentationViewModel1);
-                var result = documentationViewModel1.AskForPrinterSelection();
+                using var tool = PrepareImageToPrint(documentationViewModel);
+                var result = documentationViewModel.AskForPrinterSelection();
                 switch (result)
                 {
                     case DialogResult.Yes:
@@ -285,8 +284,8 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
 
                         printers.Insert(0, new ImagePrinterOption(tool, printer.PrinterName, printer.IsDefaultPrinter));
 
-                        var naviageteView = documentationViewModel1.NavigationService.SelectedView;
-                        await documentationViewModel1.NavigationService.ShowSelectionView<ImagePrinterOption>(
+                        var naviageteView = documentationViewModel.NavigationService.SelectedView;
+                        await documentationViewModel.NavigationService.ShowSelectionView<ImagePrinterOption>(
                             new(c => naviageteView)
                             {
                                 ItemSource = printers,
@@ -306,7 +305,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
             }
             catch (Exception)
             {
-                CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetService<IDialogService>()?.ShowMessage(documentationViewModel1.LanguageManager.CommonManager.Error);
+                CommunityToolkit.Mvvm.DependencyInjection.Ioc.Default.GetService<IDialogService>()?.ShowMessage(documentationViewModel.LanguageManager.CommonManager.Error);
             }
         }
 
@@ -314,26 +313,25 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
         /// Wraps the selected image in a one-page XtraReport: a picture box sized to the printable
         /// area, plus 30-unit header and footer bands.
         /// </summary>
-        private static ReportPrintTool PrepareImageToPrint(DocumentationViewModel documentationViewModel1)
+        private static ReportPrintTool PrepareImageToPrint(DocumentationViewModel documentationViewModel)
         {
-            XRPictureBox pictureBox1 = new XRPictureBox();
-            pictureBox1.Image = System.Drawing.Image.FromStream(ByteArrayToStream(documentationViewModel1.SelectedDocumentBase.Picture));
-            DetailBand detailBand1 = new ();
+            XRPictureBox pictureBox = new XRPictureBox();
+            pictureBox.Image = System.Drawing.Image.FromStream(ByteArrayToStream(documentationViewModel.SelectedDocumentBase.Picture));
+            DetailBand detailBand = new ();
             PageHeaderBand xrPageHeader = new();
             PageFooterBand xrPageFooter = new();
             XtraReport report = new ();
             xrPageHeader.HeightF = 30;
             xrPageFooter.HeightF = 30;
             // ZoomImage scales the image to fit the box while keeping its aspect ratio.
-            pictureBox1.Sizing = ImageSizeMode.ZoomImage;
+            pictureBox.Sizing = ImageSizeMode.ZoomImage;
             // Width is page width minus left and right margins, so the image fills the printable
             // width.
-            pictureBox1.WidthF = report.PageWidth - report.Margins.Left - report.Margins.Right;
-            pictureBox1.HeightF = report.PageHeight - report.Margins.Top - report.Margins.Bottom;
-            detailBand1.Controls.Add(pictureBox1);
-            report.Bands.AddRange(new Band[] { detailBand1, xrPageHeader, xrPageFooter });
-            ReportPrintTool tool = new ReportPrintTool(report, false);
-            return tool;
+            pictureBox.WidthF = report.PageWidth - report.Margins.Left - report.Margins.Right;
+            pictureBox.HeightF = report.PageHeight - report.Margins.Top - report.Margins.Bottom;
+            detailBand.Controls.Add(pictureBox);
+            report.Bands.AddRange(new Band[] { detailBand, xrPageHeader, xrPageFooter });
+            return new ReportPrintTool(report, false);
         }
 
         /// <summary>
@@ -457,8 +455,7 @@ namespace Lorvomex.MF.Reports.Views.Views.Documentation
         {
             try
             {
-                var ms = new MemoryStream(bytesArr);
-                return ms;
+                return new MemoryStream(bytesArr);
             }
             catch (Exception e)
             {

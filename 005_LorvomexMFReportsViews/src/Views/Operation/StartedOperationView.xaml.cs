@@ -37,16 +37,16 @@ namespace Lorvomex.MF.Reports.Views.Views.Operation
             // sender is not a TextBox, the regex rejects it.
             if (e.Text == "." || e.Text == ",")
             { 
-                TextBox text = sender as TextBox;
+                TextBox textBox = sender as TextBox;
 
-                if (text != null)
+                if (textBox != null)
                 {
-                    if (text.Text.Contains(".") || text.Text.Contains(","))
+                    if (textBox.Text.Contains(".") || textBox.Text.Contains(","))
                     {
                         e.Handled = true;
                         return;
                     }
-                    if (string.IsNullOrWhiteSpace(text.Text))
+                    if (string.IsNullOrWhiteSpace(textBox.Text))
                     {
                         e.Handled = true;
                         return;
